@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class AcceesoryListMasterData : MonoBehaviour
+{
+	public int[] accessories;
+}

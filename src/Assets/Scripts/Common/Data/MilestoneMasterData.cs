@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class MilestoneMasterData : MonoBehaviour
+{
+	public Vector2[] milestones;
+}

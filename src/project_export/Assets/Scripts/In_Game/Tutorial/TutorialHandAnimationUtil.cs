@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class TutorialHandAnimationUtil : MonoBehaviour {
+	public void OnAnimationFinished()
+	{
+		GetComponent<Animator> ().enabled = false;
+	}
+}
