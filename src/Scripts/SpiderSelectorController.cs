@@ -70,6 +70,8 @@ public class SpiderSelectorController : MonoBehaviour {
         if (!initialized){
             InitObjects();
         }
+        MainGameManager.GetMainGameManager().GetPlayerDataService().SetSpiderMenuChecked(1);
+        MainGameManager.GetMainGameManager().GetPlayerDataService().SavePlayerData();
         selectedSpider = MainGameManager.GetMainGameManager().GetSpiderService().GetSelectedSpider();
         displayedSpider = selectedSpider;
         UpdateUI();

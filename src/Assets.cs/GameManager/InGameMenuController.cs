@@ -1,8 +1,4 @@
-using Soomla;
-using Soomla.Profile;
-using Soomla.Store;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.UI;
 
 public class InGameMenuController : MonoBehaviour 

@@ -763,9 +763,9 @@ public class LeaderBoardController : MonoBehaviour
 
             if (leaderboardUserScores.Count > 1)
             {
-                if (mainGameManager.GetSpiderService().activeSpiders[(int)Spider.Friendly1] == 0)
+                if (mainGameManager.GetSpiderService().activeSpiders[(int)Spiders.Friendly1] == 0)
                 {
-                    mainGameManager.GetSpiderService().activeSpiders[(int)Spider.Friendly1] = 1;
+                    mainGameManager.GetSpiderService().activeSpiders[(int)Spiders.Friendly1] = 1;
                     mainGameManager.GetPlayerDataService().SavePlayerData();
                     spiderUnlockedMessage.transform.GetChild(0).GetChild(0).gameObject.SetActive(true);
 

@@ -58,6 +58,7 @@ public class AdService : MonoBehaviour
         if(unityAdsService!=null)
 		{
 			unityAdsService.unityAdsRewardedVideoAdCompleted += OnVideoInterstitialAdCompleted;
+			unityAdsService.unityAdsRewardedVideoAdDismissed += OnRewardedVideoAdDismissed;
         }
 
         if(spiderAdsService!=null)
@@ -85,6 +86,7 @@ public class AdService : MonoBehaviour
         if(unityAdsService!=null)
 		{
 			unityAdsService.unityAdsRewardedVideoAdCompleted -= OnVideoInterstitialAdCompleted;
+			unityAdsService.unityAdsRewardedVideoAdDismissed -= OnRewardedVideoAdDismissed;
         }
 
         if(spiderAdsService!=null)

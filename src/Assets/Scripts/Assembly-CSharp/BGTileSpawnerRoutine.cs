@@ -28,6 +28,7 @@ public class BGTileSpawnerRoutine : MonoBehaviour
     void Start()
     {
         mainGameManager = MainGameManager.GetMainGameManager();
+        InitSpawner();
     }
 
     void Update()

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-public class GrassLayerSpawnerRoutine : MonoBehaviour
+public class GrassLayerSpawnerRoutine : SpawnerRoutine
 {
     private MainGameManager mainGameManager;
     private DynamicObjectsManager gameObjectPoolManager1;
@@ -130,7 +130,7 @@ public class GrassLayerSpawnerRoutine : MonoBehaviour
      * Resets just one spawner so the other one in objectPool can be accessed
      * If the spider starts moving, the spawner will progress on its own
      */
-    public void ResetSpawner()
+    public override void ResetSpawner()
     {
         objectPool.Clear();
         objectTypePool.Clear();

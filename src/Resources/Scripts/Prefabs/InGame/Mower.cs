@@ -4,6 +4,7 @@ public class Mower : MonoBehaviour
 {
 	private MainGameManager mainGameManager;
 	public InGameController inGameController;
+	public GrassListMasterData grassListMasterData;
 
 	public float mowerMinSpeed;
 	public float mowerMaxSpeed;
@@ -26,6 +27,20 @@ public class Mower : MonoBehaviour
 		if( mainGameManager.GetGameService().GetPlayMode() )
 		{
 			MoveLawnMower();
+		}
+	}
+
+	// the mower catches the spider (no revive then) and mows the grass it reaches
+	void OnTriggerEnter( Collider other )
+	{
+		if( other.tag == "SpiderPhysicalBody" )
+		{
+			inGameController.SetCatchedByMower();
+			mainGameManager.GetSpiderService().GetSpider().GetMouseClickCollider().RemoveObjects();
+		}
+		else
+		{
+			grassListMasterData.SearchForGrassToBeReleased( other.name );
 		}
 	}
 

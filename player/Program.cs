@@ -1,0 +1,41 @@
+using System;
+using System.Globalization;
+using UnityEngine;
+
+// dotnet run --project player [-- --prefs FILE] [--seed N] [--system-language German] [--offline]
+// then commands on standard input, one a line: wait SECONDS, tap BUTTON, click X Y, drag X1 Y1 X2 Y2 [SECONDS],
+// key Escape, anim OBJECT [METHOD], show, quit.
+static class Program
+{
+	static int Main(string[] args)
+	{
+		string prefs = "spider.prefs";
+		int seed = 1;
+		for (int i = 0; i + 1 < args.Length || (i < args.Length && args[i] == "--offline"); i++)
+		{
+			switch (args[i])
+			{
+				case "--prefs": prefs = args[++i]; break;
+				case "--seed": seed = int.Parse(args[++i], CultureInfo.InvariantCulture); break;
+				case "--system-language": Application.systemLanguage = (SystemLanguage)Enum.Parse(typeof(SystemLanguage), args[++i]); break;
+				case "--offline": Application.internetReachability = NetworkReachability.NotReachable; break;
+			}
+		}
+		NetworkReachability reachability = Application.internetReachability;
+		SystemLanguage language = Application.systemLanguage;
+		GameHost host = new GameHost(prefs, seed, true);
+		Application.internetReachability = reachability;
+		Application.systemLanguage = language;
+
+		string line;
+		while (!host.Quit && (line = Console.ReadLine()) != null)
+		{
+			host.Flush();
+			Console.WriteLine("> " + line);
+			host.Execute(line);
+		}
+		if (!host.Quit) Application.Quit();
+		host.Flush();
+		return 0;
+	}
+}
