@@ -113,8 +113,16 @@ public class GameHost
 		return null;
 	}
 
-	// a mouse click: the button under the point (if any) is clicked when the mouse goes up over it
-	public void Click(float x, float y) => Drag(x, y, x, y, 0f);
+	// a tap: the mouse goes down and up at the point in one frame; the button under it (if any) is clicked
+	public void Click(float x, float y)
+	{
+		Vector2 point = new Vector2(x, y);
+		Button pressed = ButtonAt(point);
+		Input.PressMouse(point);
+		Input.ReleaseMouse(point);
+		if (pressed != null) pressed.onClick.Invoke();
+		Frames(1);
+	}
 
 	public void Drag(float x1, float y1, float x2, float y2, float seconds)
 	{

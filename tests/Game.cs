@@ -12,7 +12,18 @@ public class Game : IDisposable
 	public readonly string Prefs = Path.Combine(Path.GetTempPath(), "spider-test-" + Guid.NewGuid().ToString("N") + ".prefs");
 	public GameHost Host;
 
-	public Game(Action<Game> beforeStart = null) { Start(beforeStart); }
+	// saved: PlayerPrefs the game finds at its first start, as "key value" pairs
+	public Game(params string[] saved) : this(null, saved) { }
+
+	public Game(Action<Game> beforeStart, params string[] saved)
+	{
+		if (saved.Length > 0) File.WriteAllLines(Prefs, saved.Select(s => s.Replace(' ', '\t')));
+		Start(beforeStart);
+	}
+
+	// a player who has saved once, played the tutorial and seen the intro
+	public static readonly string[] Played = { "playerDataSaved 1", "tutorialPlayed 1", "introPlayed 1", "lastPlayed 0",
+		"autoTarget 1", "swingPower 1", "maximumEnergy 1", "restorationRate 1", "flyEnergyBoost 1", "language English" };
 
 	public void Start(Action<Game> beforeStart = null)
 	{
@@ -33,6 +44,55 @@ public class Game : IDisposable
 	public static MainGameManager Manager => MainGameManager.GetMainGameManager();
 	public static SceneManager_InGame Scene => SceneManager_InGame.GetSceneManager();
 	public static PlayerDataService Data => Manager.GetPlayerDataService();
+
+	public static Spider Spider => Manager.GetSpiderService().GetSpider();
+
+	static Vector3 OnScreen(Vector3 world) => Camera.main.WorldToScreenPoint(world);
+
+	public void ClickAt(Vector3 world)
+	{
+		Vector3 p = OnScreen(world);
+		Host.Click(p.x, p.y);
+	}
+
+	// plays like a player: shoots at a grass tip ahead when falling and lets go past the grass; until the round
+	// ends, the condition holds or the time is up
+	public void AutoPlay(float seconds, Func<bool> until = null)
+	{
+		for (float t = 0; t < seconds && (until == null || !until()); t += 0.2f)
+		{
+			Host.Wait(0.2f);
+			if (!Manager.GetGameService().GetPlayMode()) break;
+			MouseClickTriggering web = Spider.GetMouseClickCollider();
+			Vector3 at = Spider.GetPosition();
+			if (web.SpiderIsSwinging())
+			{
+				Vector3 anchor = web.GetWebConnectionCollider().transform.position, velocity = Spider.GetSpiderPhysicalBody().GetComponent<Rigidbody>().velocity;
+				if (at.x - anchor.x > 0.5f * Vector3.Distance(at, anchor) && velocity.y > 0 && velocity.x > velocity.y) Host.Click(640, 700);
+				continue;
+			}
+			if (web.ShootingWeb() || web.ScoopingFly()) continue;
+			Transform tip = GrassTipAhead(3f, 20f);
+			if (tip != null && tip.position.y > at.y && (web.SpiderIsFalling() || at.y < 0)) ClickAt(tip.position);
+		}
+	}
+
+	public bool WaitUntil(Func<bool> condition, float seconds = 20f)
+	{
+		for (float t = 0; t < seconds; t += PlayerLoop.FrameTime)
+		{
+			if (condition()) return true;
+			Host.Frames(1);
+		}
+		return condition();
+	}
+
+	public static InGameController Round => Scene.inGameController;
+	public static bool Playing => Manager.GetGameService().GetPlayMode();
+
+	public static Transform GrassTipAhead(float from, float to) => UnityEngine.Object.FindObjectsOfType<Transform>()
+		.Where(t => t.name == "Web Connection Point" && t.position.x > Spider.GetPosition().x + from && t.position.x < Spider.GetPosition().x + to)
+		.OrderBy(t => t.position.x).FirstOrDefault();
 
 	public bool Printed(string text) => Host.Output.Any(l => l.Contains(text));
 
