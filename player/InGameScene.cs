@@ -283,16 +283,16 @@ static class InGameScene
 		end.upgradeLevelUpAnimator = Animated(Obj("UpgradeLevelUp", s));
 		end.incognitoPic = Picture("IncognitoPic", s).gameObject;
 
-		end.banner_extraXP = Panel("Banner_ExtraXP", s);
+		end.banner_extraXP = Panel("Banner_ExtraXP", s, false);
 		Key("T31", end.banner_extraXP.transform);
 		Transform reward = Panel("Reward", Panel("Panel", Panel("Container", Panel("Mask", end.banner_extraXP.transform).transform).transform).transform).transform;
 		foreach (string amount in new[] { "500", "1000", "2000", "4000", "5000", "10000" }) Label(amount, reward, "+" + amount + " XP");
 		Btn("RewardedVideo", end.banner_extraXP.transform, end.OnRewardedVideoAdClick, "T45");
-		end.banner_extraXPTimeLeft = Panel("Banner_ExtraXPTimeLeft", s);
+		end.banner_extraXPTimeLeft = Panel("Banner_ExtraXPTimeLeft", s, false);
 		Key("T32", end.banner_extraXPTimeLeft.transform);
 		end.banner_extraXPTimeLeftTimer = Label("Timer", end.banner_extraXPTimeLeft.transform);
-		end.banner_maxXP = Panel("Banner_MaxXP", s).Let(b => Key("T33", b.transform));
-		end.banner_maxXPReward = Panel("Banner_MaxXPReward", s).Let(b => Key("T34", b.transform));
+		end.banner_maxXP = Panel("Banner_MaxXP", s, false).Let(b => Key("T33", b.transform));
+		end.banner_maxXPReward = Panel("Banner_MaxXPReward", s, false).Let(b => Key("T34", b.transform));
 
 		end.rewardMessagePanel = RewardMessage("RewardMessagePanel", s, true);
 		end.rewardMessagePanelNoXPBonus = RewardMessage("RewardMessagePanelNoXPBonus", s, false);

@@ -94,12 +94,50 @@ public class Game : IDisposable
 		.Where(t => t.name == "Web Connection Point" && t.position.x > Spider.GetPosition().x + from && t.position.x < Spider.GetPosition().x + to)
 		.OrderBy(t => t.position.x).FirstOrDefault();
 
+	public static readonly string[] Upgraded = Played.Concat(new[] { "maximumEnergy 11", "swingPower 11", "restorationRate 11" }).ToArray();
+
+	// lets the spider fall, then waits for what ends the round: a milestone message, the web tutorial, an ad
+	// or the end screen
+	public void EndRound()
+	{
+		WaitUntil(() => Playing, 1f);
+		Assert.True(WaitUntil(() => !Playing, 30f));
+		Host.Wait(1f);
+	}
+
+	// ends the round and goes through its milestone messages and web tutorial to the end screen
+	public void ToEndScreen()
+	{
+		EndRound();
+		for (int i = 0; i < 12 && !EndScreenShown; i++)
+		{
+			if (Round.achivementMessage.gameObject.activeSelf) Host.Execute("anim AchivementMessage");
+			else if (Scene.webTutorial.activeSelf) Host.Execute("tap CloseWebTutorial");
+			Host.Wait(0.6f);
+		}
+		Assert.True(EndScreenShown);
+	}
+
+	// carries the spider forward through the lawn, as fast as the spawners keep up
+	public void Carry(float toX, float height = 20f)
+	{
+		for (float x = Spider.GetPosition().x; x < toX; x += 10f)
+		{
+			Spider.SetPosition(new Vector3(Mathf.Min(x + 10f, toX), height, 0));
+			Host.Frames(1);
+		}
+	}
+
+	public static bool EndScreenShown => Scene.endScreenPromo.activeSelf || Scene.endScreenNoAd.activeSelf;
+	public static EndScreenController EndScreen => (Scene.endScreenPromo.activeSelf ? Scene.endScreenPromo : Scene.endScreenNoAd).GetComponent<EndScreenController>();
+
 	public bool Printed(string text) => Host.Output.Any(l => l.Contains(text));
 
 	public void Dispose()
 	{
-		Assert.Empty(PlayerLoop.exceptions);
+		Assert.True(PlayerLoop.exceptions.Count == 0, string.Join("\n", PlayerLoop.exceptions));
 		PlayerLoop.Reset();
+		Assert.True(PlayerLoop.exceptions.Count == 0, string.Join("\n", PlayerLoop.exceptions));
 		File.Delete(Prefs);
 	}
 }

@@ -4,6 +4,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -49,12 +50,15 @@ namespace UnityEngine
 				if (g.transform.parent == null && g.scene == name) Activate(g);
 		}
 
+		// tears everything down; what the teardown throws stays in exceptions
 		public static void Reset()
 		{
-			foreach (GameObject g in objects.ToArray()) if (g.transform.parent == null) DestroyNow(g);
+			exceptions.Clear();
+			// the latest scene goes first, what was kept across loads last
+			foreach (GameObject g in objects.ToArray().Reverse()) if (g.transform.parent == null) DestroyNow(g);
 			objects.Clear(); destroyQueue.Clear(); invokes.Clear(); coroutines.Clear(); scenes.Clear();
 			pendingLoad = null; activeScene = ""; quitRequested = false; building = false; assetMode = false;
-			exceptions.Clear(); output = null;
+			output = null;
 			Time.Reset(); Input.Reset(); Physics.Reset(); Resources.Reset(); PlayerPrefs.Reset(); Application.Reset();
 			UnityEngine.SocialPlatforms.Local.Reset();
 			UnityEngine.Analytics.Analytics.Reset();
@@ -228,21 +232,30 @@ namespace UnityEngine
 			if (o.destroyed) return;
 			if (o is GameObject g)
 			{
-				foreach (Transform child in g.transform.children.ToArray()) DestroyNow(child.gameObject);
-				foreach (Component c in g.components.ToArray()) if (!(c is Transform)) DestroyNow(c);
+				// as Unity does, the whole hierarchy is disabled before anything of it is destroyed
+				if (g.activeInHierarchy) Deactivate(g);
+				DestroyTree(g);
 				if (g.transform.parent != null) g.transform.parent.children.Remove(g.transform);
-				g.destroyed = true;
-				g.transform.destroyed = true;
-				objects.Remove(g);
 				return;
 			}
 			Component comp = (Component)o;
 			if (comp is Transform) { DestroyNow(comp.gameObject); return; }
-			if (comp is Behaviour b)
-			{
-				if (b.onEnableCalled) Disable(b);
-				if (b.awoken && b is MonoBehaviour m) Call(m, "OnDestroy");
-			}
+			if (comp is Behaviour b && b.onEnableCalled) Disable(b);
+			DestroyComponent(comp);
+		}
+
+		static void DestroyTree(GameObject g)
+		{
+			foreach (Transform child in g.transform.children.ToArray()) DestroyTree(child.gameObject);
+			foreach (Component c in g.components.ToArray()) if (!(c is Transform)) DestroyComponent(c);
+			g.destroyed = true;
+			g.transform.destroyed = true;
+			objects.Remove(g);
+		}
+
+		static void DestroyComponent(Component comp)
+		{
+			if (comp is MonoBehaviour m && m.awoken) Call(m, "OnDestroy");
 			comp.destroyed = true;
 			comp.gameObject.components.Remove(comp);
 			invokes.RemoveAll(i => i.target == comp);
