@@ -465,6 +465,7 @@ static class InGameScene
 			a.nextArrowImage = Picture("NextArrow", s, new Vector2(60, 60), new Vector2(500, -100));
 			a.previousArrowImage = Picture("PreviousArrow", s, new Vector2(60, 60), new Vector2(-500, -100));
 		});
+		list.gameObject.Add<ScrollRect>(r => { r.content = items; r.onValueChanged.AddListener(accessories.OnChangeItemlistScrollView); });
 		Btn("MainMenu", s, accessories.OnMainMenuClick, "T9", new Vector2(-560, 320));
 		screen.SetActive(false);
 		return screen;

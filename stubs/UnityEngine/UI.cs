@@ -7,6 +7,14 @@ using System.Collections.Generic;
 namespace UnityEngine.Events
 {
 	public delegate void UnityAction();
+	public delegate void UnityAction<T0>(T0 arg0);
+
+	public class UnityEvent<T0>
+	{
+		readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
+		public void AddListener(UnityAction<T0> call) => listeners.Add(call);
+		public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in listeners.ToArray()) a(arg0); }
+	}
 
 	public class UnityEvent : ICloneable
 	{
@@ -37,6 +45,36 @@ namespace UnityEngine.UI
 		public class ButtonClickedEvent : UnityEvent { }
 		public ButtonClickedEvent onClick = new ButtonClickedEvent();
 		public bool interactable = true;
+	}
+
+	// Dragging the mouse that went down over the scroll view moves its content with it.
+	public class ScrollRect : MonoBehaviour
+	{
+		public class ScrollRectEvent : UnityEvent<Vector2> { }
+		public RectTransform content;
+		public bool horizontal = true, vertical;
+		public ScrollRectEvent onValueChanged = new ScrollRectEvent();
+		bool dragging;
+		Vector2 last;
+
+		void Update()
+		{
+			Vector2 mouse = Input.mousePosition;
+			if (Input.GetMouseButtonDown(0) && EventSystems.EventSystem.current != null)
+			{
+				List<EventSystems.RaycastResult> hits = new List<EventSystems.RaycastResult>();
+				EventSystems.EventSystem.current.RaycastAll(new EventSystems.PointerEventData(EventSystems.EventSystem.current) { position = mouse }, hits);
+				dragging = hits.Exists(h => h.gameObject.transform == transform || h.gameObject.transform.parent == content);
+				last = mouse;
+			}
+			if (dragging && mouse != last)
+			{
+				content.anchoredPosition = content.anchoredPosition + new Vector2(horizontal ? mouse.x - last.x : 0, vertical ? mouse.y - last.y : 0);
+				last = mouse;
+				onValueChanged.Invoke(content.anchoredPosition);
+			}
+			if (!Input.GetMouseButton(0)) dragging = false;
+		}
 	}
 
 	public class Slider : Behaviour
