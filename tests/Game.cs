@@ -138,6 +138,7 @@ public class Game : IDisposable
 		Assert.True(PlayerLoop.exceptions.Count == 0, string.Join("\n", PlayerLoop.exceptions));
 		PlayerLoop.Reset();
 		Assert.True(PlayerLoop.exceptions.Count == 0, string.Join("\n", PlayerLoop.exceptions));
+		UnityEngine.Purchasing.FakeStore.ForgetPurchases();
 		File.Delete(Prefs);
 	}
 }

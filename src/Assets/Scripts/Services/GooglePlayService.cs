@@ -33,6 +33,7 @@ public class GooglePlayService : MonoBehaviour
 		Social.localUser.Authenticate( OnAuthenticated );
 	}
 
+	// signed in: the leaderboard is loaded for the screens that wait for it
 	private void OnAuthenticated( bool success )
 	{
 		if( debug )
@@ -46,6 +47,7 @@ public class GooglePlayService : MonoBehaviour
 			{
 				googlePlayOnLoggedin();
 			}
+			LoadLeaderboardScores();
 		}
 		else if( googlePlayOnLogInFailed != null )
 		{
