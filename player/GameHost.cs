@@ -171,12 +171,17 @@ public class GameHost
 			s.AppendLine("[" + screen.name + "]");
 			foreach (Text text in screen.GetComponentsInChildren<Text>())
 				if (text.text != "") s.AppendLine("  " + PathOf(text.transform).Substring(PathOf(screen).Length + 1) + ": " + text.text);
+			foreach (Animator signal in screen.GetComponentsInChildren<Animator>().Where(a => a.GetBool("Animate") || a.GetBool("LevelUp")))
+				s.AppendLine("  " + signal.name + ": animating");
 			foreach (Slider slider in screen.GetComponentsInChildren<Slider>())
 				s.AppendLine("  " + slider.name + ": " + slider.value.ToString("F2", CultureInfo.InvariantCulture));
 			string[] buttons = screen.GetComponentsInChildren<Button>().Where(b => b.interactable).Select(b => PathOf(b.transform).Substring(PathOf(screen).Length + 1)).ToArray();
 			if (buttons.Length > 0) s.AppendLine("  buttons: " + string.Join(", ", buttons));
 		}
 		MainGameManager manager = MainGameManager.GetMainGameManager();
+		MainMenuSpiderModel model = manager.GetSpiderService().GetMainMenuSpiderModel();
+		if (!scene.inGame.activeSelf && model != null)
+			s.AppendLine("  menu spider: " + model.name + (model.accessoryNode.childCount > 0 ? " wearing " + model.accessoryNode.GetChild(0).name : ""));
 		if (scene.inGame.activeSelf && manager.GetSpiderService().GetSpider() != null)
 		{
 			Spider spider = manager.GetSpiderService().GetSpider();
@@ -184,7 +189,7 @@ public class GameHost
 			s.AppendLine(string.Format(CultureInfo.InvariantCulture, "  spider at {0} on screen {1}, {2}{3}{4}; mower at x {5:F0}",
 				spider.GetPosition(), Screen(spider.GetPosition()), web.SpiderIsSwinging() ? "swinging on grass at " + web.GetWebConnectionCollider().transform.position : web.SpiderIsFalling() ? "falling" : "rising",
 				web.ShootingWeb() ? ", shooting" : "", web.ScoopingFly() ? ", scooping a fly" : "", scene.inGameController.mower.GetPosition().x));
-			s.AppendLine("  flies eaten: " + scene.inGameController.GetFliesSnapped());
+			s.AppendLine("  flies eaten: " + scene.inGameController.GetFliesSnapped() + (spider.accessoryNode.childCount > 0 ? "; wearing " + spider.accessoryNode.GetChild(0).name : ""));
 			Vector3 at = spider.GetPosition();
 			foreach (string kind in new[] { "Web Connection Point", "Fly" })
 			{
