@@ -29,6 +29,19 @@ public class GameHost
 
 	public bool Quit => PlayerLoop.quitRequested;
 
+	// a friend who plays too: a Facebook friend with a PlayFab score, and a player on the Google Play leaderboard
+	public static void AddFriend(string name, int score)
+	{
+		string id = "friend-" + name;
+		Facebook.Unity.FB.AddFriend(id, name, "");
+		PlayFab.PlayFabClientAPI.LoginWithFacebook(new PlayFab.ClientModels.LoginWithFacebookRequest { AccessToken = Facebook.Unity.FB.TokenFor(id), CreateAccount = true }, r => { }, e => { });
+		PlayFab.PlayFabClientAPI.UpdatePlayerStatistics(new PlayFab.ClientModels.UpdatePlayerStatisticsRequest
+		{
+			Statistics = new List<PlayFab.ClientModels.StatisticUpdate> { new PlayFab.ClientModels.StatisticUpdate { StatisticName = "score", Value = score } }
+		}, r => { }, e => { });
+		UnityEngine.SocialPlatforms.Local.AddScore("CgkIspider_distance", id, name, score);
+	}
+
 	string lastLine;
 	int repeats;
 

@@ -1,8 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
 
-// dotnet run --project player [-- --prefs FILE] [--seed N] [--system-language German] [--offline]
+// dotnet run --project player [-- --prefs FILE] [--seed N] [--system-language German] [--offline] [--friend NAME:SCORE]...
 // then commands on standard input, one a line: wait SECONDS, tap BUTTON, click X Y, drag X1 Y1 X2 Y2 [SECONDS],
 // key Escape, anim OBJECT [METHOD], show, quit.
 static class Program
@@ -11,6 +12,7 @@ static class Program
 	{
 		string prefs = "spider.prefs";
 		int seed = 1;
+		List<string> friends = new List<string>();
 		for (int i = 0; i + 1 < args.Length || (i < args.Length && args[i] == "--offline"); i++)
 		{
 			switch (args[i])
@@ -19,6 +21,7 @@ static class Program
 				case "--seed": seed = int.Parse(args[++i], CultureInfo.InvariantCulture); break;
 				case "--system-language": Application.systemLanguage = (SystemLanguage)Enum.Parse(typeof(SystemLanguage), args[++i]); break;
 				case "--offline": Application.internetReachability = NetworkReachability.NotReachable; break;
+				case "--friend": friends.Add(args[++i]); break;
 			}
 		}
 		NetworkReachability reachability = Application.internetReachability;
@@ -26,6 +29,7 @@ static class Program
 		GameHost host = new GameHost(prefs, seed, true);
 		Application.internetReachability = reachability;
 		Application.systemLanguage = language;
+		foreach (string friend in friends) GameHost.AddFriend(friend.Split(':')[0], int.Parse(friend.Split(':')[1], CultureInfo.InvariantCulture));
 
 		string line;
 		while (!host.Quit && (line = Console.ReadLine()) != null)
