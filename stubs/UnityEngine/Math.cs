@@ -111,19 +111,15 @@ namespace UnityEngine
 		public const float Deg2Rad = PI / 180f;
 		public const float Rad2Deg = 180f / PI;
 		public static float Abs(float f) => Math.Abs(f);
-		public static int Abs(int i) => Math.Abs(i);
 		public static float Sign(float f) => f >= 0f ? 1f : -1f;
 		public static float Sin(float f) => (float)Math.Sin(f);
 		public static float Cos(float f) => (float)Math.Cos(f);
 		public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
-		public static float Sqrt(float f) => (float)Math.Sqrt(f);
 		public static float Round(float f) => (float)Math.Round(f);
 		public static int RoundToInt(float f) => (int)Math.Round(f);
 		public static float Min(float a, float b) => a < b ? a : b;
-		public static float Max(float a, float b) => a > b ? a : b;
 		public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
 		public static float Clamp01(float v) => Clamp(v, 0, 1);
-		public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
 	}
 
 	public static class Random
@@ -132,7 +128,6 @@ namespace UnityEngine
 		public static void InitState(int seed) { generator = new System.Random(seed); }
 		public static int Range(int min, int max) => max <= min ? min : generator.Next(min, max);
 		public static float Range(float min, float max) => min + (float)generator.NextDouble() * (max - min);
-		public static float value => (float)generator.NextDouble();
 	}
 
 	public struct Color
@@ -198,7 +193,6 @@ namespace UnityEngine
 		static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Grass", "NoCollision", "LawnMower", "LawnMower2", "Spider", "TutorialObject", "Fly" };
 		public int value;
 		public static int NameToLayer(string name) => Array.IndexOf(names, name);
-		public static string LayerToName(int layer) => layer >= 0 && layer < names.Length ? names[layer] : "";
 		public static implicit operator int(LayerMask m) => m.value;
 		public static implicit operator LayerMask(int v) => new LayerMask { value = v };
 	}

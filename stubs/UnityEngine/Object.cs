@@ -205,7 +205,6 @@ namespace UnityEngine
 	public class MonoBehaviour : Behaviour
 	{
 		public void Invoke(string methodName, float time) => PlayerLoop.invokes.Add(new PlayerLoop.PendingInvoke { target = this, method = methodName, at = Time.time + time });
-		public void CancelInvoke(string methodName) => PlayerLoop.invokes.RemoveAll(i => i.target == this && i.method == methodName);
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
 			Coroutine c = new Coroutine { routine = routine, owner = this };
@@ -213,7 +212,6 @@ namespace UnityEngine
 			PlayerLoop.Step(c);
 			return c;
 		}
-		public void StopAllCoroutines() => PlayerLoop.coroutines.RemoveAll(c => c.owner == this);
 	}
 
 	public class Transform : Component, IEnumerable
@@ -242,8 +240,6 @@ namespace UnityEngine
 		}
 		public Vector3 lossyScale => parentTransform == null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale);
 		public Vector3 eulerAngles => rotation.eulerAngles;
-		public Vector3 right => rotation * Vector3.right;
-		public Vector3 up => rotation * Vector3.up;
 
 		public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
 		public Vector3 InverseTransformPoint(Vector3 p)

@@ -20,8 +20,6 @@ namespace UnityEngine.Events
 	{
 		List<UnityAction> listeners = new List<UnityAction>();
 		public void AddListener(UnityAction call) => listeners.Add(call);
-		public void RemoveListener(UnityAction call) => listeners.Remove(call);
-		public void RemoveAllListeners() => listeners.Clear();
 		public void Invoke() { foreach (UnityAction a in listeners.ToArray()) a(); }
 		public object Clone() { UnityEvent e = (UnityEvent)MemberwiseClone(); e.listeners = new List<UnityAction>(listeners); return e; }
 	}
