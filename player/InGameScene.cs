@@ -373,7 +373,7 @@ static class InGameScene
 
 	static GameObject Settings(Transform parent)
 	{
-		GameObject screen = Screen("Settings", parent, true);
+		GameObject screen = Screen("Settings", parent, false);
 		Transform s = screen.transform;
 		Transform languages = Panel("LanguagesPanel", s).transform;
 		Key("T27", s);
@@ -394,13 +394,12 @@ static class InGameScene
 		settings.musicUnMuteButton = Btn("MusicUnMute", s, settings.OnMusicUnMute, "T13").gameObject;
 		Btn("PrivacyPolicy", s, settings.OnPrivacyPolicyPressed, "T28");
 		Btn("MainMenu", s, settings.OnMainMenuClick, "T9");
-		screen.SetActive(false);
 		return screen;
 	}
 
 	static GameObject Leaderboards(Transform parent)
 	{
-		GameObject screen = Screen("LeaderBoard", parent, true);
+		GameObject screen = Screen("LeaderBoard", parent, false);
 		Transform s = screen.transform;
 		LeaderBoardController board = screen.Add<LeaderBoardController>();
 		board.mainMenuCameraAnimator = menuCamera;
@@ -431,13 +430,12 @@ static class InGameScene
 		board.spiderUnlockedMessage = SpiderUnlockedMessage(s);
 		Btn("PlayServices", s, board.OnOpenGooglePlayServicesUrl);
 		Btn("MainMenu", s, board.OnMainMenuClick, "T9");
-		screen.SetActive(false);
 		return screen;
 	}
 
 	static GameObject Accessories(Transform parent)
 	{
-		GameObject screen = Screen("SpiderAccessories", parent, true);
+		GameObject screen = Screen("SpiderAccessories", parent, false);
 		Transform s = screen.transform;
 		TouchControlUtil touch = Obj("TouchControl", s).Add<TouchControlUtil>(t =>
 		{
@@ -467,13 +465,12 @@ static class InGameScene
 		});
 		list.gameObject.Add<ScrollRect>(r => { r.content = items; r.onValueChanged.AddListener(accessories.OnChangeItemlistScrollView); });
 		Btn("MainMenu", s, accessories.OnMainMenuClick, "T9", new Vector2(-560, 320));
-		screen.SetActive(false);
 		return screen;
 	}
 
 	static GameObject Selector(Transform parent)
 	{
-		GameObject screen = Screen("SpiderSelector", parent, true);
+		GameObject screen = Screen("SpiderSelector", parent, false);
 		Transform s = screen.transform;
 		Transform selector = Panel("Selector", s).transform;
 		Transform content = Panel("Content", selector).transform;
@@ -492,7 +489,6 @@ static class InGameScene
 		}
 		SpiderSelectorController selectorController = screen.Add<SpiderSelectorController>(x => x.mainMenuCameraAnimator = menuCamera);
 		Btn("MainMenu", s, selectorController.OnMainMenuClick, "T9");
-		screen.SetActive(false);
 		return screen;
 	}
 }

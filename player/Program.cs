@@ -12,23 +12,24 @@ static class Program
 	{
 		string prefs = "spider.prefs";
 		int seed = 1;
+		string language = null;
+		bool offline = false;
 		List<string> friends = new List<string>();
-		for (int i = 0; i + 1 < args.Length || (i < args.Length && args[i] == "--offline"); i++)
+		for (int i = 0; i < args.Length; i++)
 		{
 			switch (args[i])
 			{
 				case "--prefs": prefs = args[++i]; break;
 				case "--seed": seed = int.Parse(args[++i], CultureInfo.InvariantCulture); break;
-				case "--system-language": Application.systemLanguage = (SystemLanguage)Enum.Parse(typeof(SystemLanguage), args[++i]); break;
-				case "--offline": Application.internetReachability = NetworkReachability.NotReachable; break;
+				case "--system-language": language = args[++i]; break;
+				case "--offline": offline = true; break;
 				case "--friend": friends.Add(args[++i]); break;
 			}
 		}
-		NetworkReachability reachability = Application.internetReachability;
-		SystemLanguage language = Application.systemLanguage;
+		// the host starts afresh; nothing reads these before its first frame
 		GameHost host = new GameHost(prefs, seed, true);
-		Application.internetReachability = reachability;
-		Application.systemLanguage = language;
+		if (language != null) Application.systemLanguage = (SystemLanguage)Enum.Parse(typeof(SystemLanguage), language);
+		if (offline) Application.internetReachability = NetworkReachability.NotReachable;
 		foreach (string friend in friends) GameHost.AddFriend(friend.Split(':')[0], int.Parse(friend.Split(':')[1], CultureInfo.InvariantCulture));
 
 		string line;
