@@ -146,7 +146,8 @@ public class GameHost
 		int steps = Mathf.RoundToInt(seconds / PlayerLoop.FrameTime);
 		for (int i = 1; i <= steps && !Quit; i++) { Input.MoveMouse(Vector2.Lerp(from, to, i / (float)steps)); Frames(1); }
 		Input.ReleaseMouse(to);
-		if (pressed != null && ButtonAt(to) == pressed) pressed.onClick.Invoke();
+		// as in Unity's event system, a press that became a drag (10 pixels) is no click
+		if (pressed != null && Vector2.Distance(from, to) < 10f && ButtonAt(to) == pressed) pressed.onClick.Invoke();
 		Frames(1);
 	}
 
@@ -188,7 +189,7 @@ public class GameHost
 				s.AppendLine("  " + signal.name + ": animating");
 			foreach (Slider slider in screen.GetComponentsInChildren<Slider>())
 				s.AppendLine("  " + slider.name + ": " + slider.value.ToString("F2", CultureInfo.InvariantCulture));
-			string[] buttons = screen.GetComponentsInChildren<Button>().Where(b => b.interactable).Select(b => PathOf(b.transform).Substring(PathOf(screen).Length + 1)).ToArray();
+			string[] buttons = screen.GetComponentsInChildren<Button>().Where(b => b.interactable).Select(b => PathOf(b.transform).Substring(PathOf(screen).Length + 1) + string.Format(CultureInfo.InvariantCulture, " ({0:F0}, {1:F0})", b.transform.position.x, b.transform.position.y)).ToArray();
 			if (buttons.Length > 0) s.AppendLine("  buttons: " + string.Join(", ", buttons));
 		}
 		MainGameManager manager = MainGameManager.GetMainGameManager();

@@ -449,6 +449,7 @@ static class InGameScene
 		list.gameObject.Add<Image>();
 		RectTransform items = UI("ItemList", list, new Vector2(0, 360));
 		items.anchorMin = items.anchorMax = new Vector2(0, 0.5f);
+		items.pivot = new Vector2(1, 0.5f);
 		Label("NoItemMessage", s).Let(l => Key("T26", l.transform));
 		SpiderAccessoriesController accessories = screen.Add<SpiderAccessoriesController>(a =>
 		{

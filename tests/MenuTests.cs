@@ -103,7 +103,9 @@ public class MenuTests
 			Assert.Equal(new[] { bright, dim }, new[] { controller.nextArrowImage.color, controller.previousArrowImage.color });
 			g.Do("drag 700 260 300 260", "wait 1");
 			Assert.Equal(new[] { dim, bright }, new[] { controller.nextArrowImage.color, controller.previousArrowImage.color });
-			g.Do("drag 300 260 700 260", "wait 1");
+			g.Host.Click(items[13].position.x, items[13].position.y);
+			Assert.Equal(int.Parse(items[13].name), PlayerPrefs.GetInt("selectedAccessory"));
+			g.Do("drag 300 260 700 260", "wait 1", "tap ItemList/14");
 			Assert.Equal(new[] { bright, dim }, new[] { controller.nextArrowImage.color, controller.previousArrowImage.color });
 			g.Do("drag 700 600 300 600", "wait 1");
 			Assert.Equal(new[] { bright, dim }, new[] { controller.nextArrowImage.color, controller.previousArrowImage.color });

@@ -298,7 +298,19 @@ namespace UnityEngine
 		public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
 		public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
 		public Vector2 pivot = new Vector2(0.5f, 0.5f);
-		public Vector2 sizeDelta;
+		Vector2 size;
+		// Unity keeps the children's anchoredPosition when a rect is resized.
+		public Vector2 sizeDelta
+		{
+			get { return size; }
+			set
+			{
+				RectTransform[] below = GetComponentsInChildren<RectTransform>(true);
+				Vector2[] kept = Array.ConvertAll(below, r => r.anchoredPosition);
+				size = value;
+				for (int i = 1; i < below.Length; i++) below[i].anchoredPosition = kept[i];
+			}
+		}
 
 		Rect ParentRect => parentTransform is RectTransform p ? p.rect : new Rect(0, 0, 0, 0);
 		Vector2 AnchorReference
