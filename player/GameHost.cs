@@ -118,12 +118,9 @@ public class GameHost
 		if (EventSystem.current == null) return null;
 		List<RaycastResult> hits = new List<RaycastResult>();
 		EventSystem.current.RaycastAll(new PointerEventData(EventSystem.current) { position = point }, hits);
-		foreach (RaycastResult hit in hits)
-		{
-			Button b = hit.gameObject.GetComponentInParent<Button>();
-			if (b != null && b.isActiveAndEnabled && b.interactable) return b;
-		}
-		return null;
+		// as in Unity's event system, the topmost hit takes the click
+		Button b = hits.Count > 0 ? hits[0].gameObject.GetComponentInParent<Button>() : null;
+		return b != null && b.isActiveAndEnabled && b.interactable ? b : null;
 	}
 
 	// a tap: the mouse goes down and up at the point in one frame; the button under it (if any) is clicked

@@ -29,9 +29,10 @@ static class InGameScene
 		clickCollider.Add<CapsuleCollider>(c => { c.isTrigger = true; c.direction = 2; c.height = 20f; });
 		clickCollider.Add<MouseClickTriggering>();
 
+		// the mower's box reaches from fallDieY to the grass tips: where the spider plays
 		GameObject mowerObject = Obj("LawnMower", globalObjects, LayerMask.NameToLayer("LawnMower"));
 		mowerObject.Add<Rigidbody>(r => { r.isKinematic = true; r.useGravity = false; });
-		mowerObject.Add<BoxCollider>(c => { c.isTrigger = true; c.center = new Vector3(2f, 3f, 0); c.size = new Vector3(0.4f, 6f, 20f); });
+		mowerObject.Add<BoxCollider>(c => { c.isTrigger = true; c.center = new Vector3(2f, -2.5f, 0); c.size = new Vector3(0.4f, 25f, 20f); });
 		Sound(mowerObject, "MowerAudio1", "MowerAudio2", "MowerAudio3");
 		Mower mower = mowerObject.Add<Mower>(m => { m.mowerMinSpeed = 3f; m.mowerMaxSpeed = 12f; m.mowerSpeedRatio = 0.3f; m.mowerStartDelayTime = 2f; });
 
@@ -141,6 +142,7 @@ static class InGameScene
 
 		// the pause menu
 		GameObject pause = Panel("InGameMenu", c, false);
+		pause.Add<Image>();
 		InGameMenuController pauseMenu = pause.Add<InGameMenuController>();
 		pauseMenu.inGameController = controller;
 		pauseMenu.mainMenuCameraAnimator = menuCamera;

@@ -68,7 +68,7 @@ public class Game : IDisposable
 			if (web.SpiderIsSwinging())
 			{
 				Vector3 anchor = web.GetWebConnectionCollider().transform.position, velocity = Spider.GetSpiderPhysicalBody().GetComponent<Rigidbody>().velocity;
-				if (at.x - anchor.x > 0.5f * Vector3.Distance(at, anchor) && velocity.y > 0 && velocity.x > velocity.y) Host.Click(640, 700);
+				if (at.x > anchor.x && velocity.y > 0 && velocity.x > velocity.y && (at.x - anchor.x > 0.5f * Vector3.Distance(at, anchor) || at.x - Round.mower.GetPosition().x < 20f)) Host.Click(640, 700);
 				continue;
 			}
 			if (web.ShootingWeb() || web.ScoopingFly()) continue;

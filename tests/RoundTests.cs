@@ -97,11 +97,13 @@ public class RoundTests
 			g.Do("tap Play");
 			Assert.True(g.WaitUntil(() => g.Printed("sound: AudioKingReturn on SpiderPhysicalBody"), 10f));
 			Assert.True(Game.Playing);
-			Assert.True(g.WaitUntil(() => !Game.Playing, 10f));
+			g.ToEndScreen();
 			Assert.Single(g.Host.Output, l => l.Contains("AudioKingReturn"));
 
-			g.Do("wait 1", "tap Restart", "wait 1");
-			Game.Round.mower.SetPosition(Game.Spider.GetPosition() - new Vector3(2f, 0, 0));
+			// the mower on the ground reaches the spider fallen near it
+			Assert.True(g.Host.Tap("Restart"));
+			Assert.True(g.WaitUntil(() => Game.Spider.GetPosition().y < -2f));
+			Game.Round.mower.SetPosition(new Vector3(Game.Spider.GetPosition().x - 2f, 0, 0));
 			Assert.True(g.WaitUntil(() => !Game.Playing, 10f));
 			Assert.Single(g.Host.Output, l => l.Contains("AudioKingReturn"));
 		}
@@ -146,6 +148,18 @@ public class RoundTests
 			g.Do("wait 2");
 			Assert.True(Game.Spider.GetMouseClickCollider().SpiderIsSwinging());
 			Assert.InRange(Game.Spider.GetRemainingSwingEnergy(), 0f, 0.01f);
+		}
+	}
+
+	[Fact]
+	public void AfterARestartTheWebMissesTheGrassItHungOnThatIsNowElsewhere()
+	{
+		using (Game g = new Game(Saved()))
+		{
+			g.Do("tap Play", "wait 1");
+			g.ClickAt(Game.GrassTipAhead(0f, 15f).position);
+			g.Do("wait 0.5", "tap InGameMenuButton", "tap Restart", "wait 1", "click 600 650", "wait 0.3");
+			Assert.False(Game.Spider.GetMouseClickCollider().SpiderIsSwinging());
 		}
 	}
 
@@ -245,8 +259,9 @@ public class TutorialAndPauseTests
 			Assert.True(Game.Scene.inGameMenu.activeSelf);
 			Assert.False(Game.Playing);
 			Vector3 at = Game.Spider.GetPosition();
-			g.Do("wait 1");
+			g.Do("click 640 100", "wait 1");
 			Assert.Equal(at, Game.Spider.GetPosition());
+			Assert.False(g.Printed("sound: AudioWebShoot"));
 			g.Do("tap Continue", "wait 0.2");
 			Assert.True(Game.Playing && !Game.Scene.inGameMenu.activeSelf);
 			Assert.NotEqual(at, Game.Spider.GetPosition());

@@ -3,6 +3,7 @@
 // active UI objects under a screen point, topmost first.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine.Events
 {
@@ -121,9 +122,9 @@ namespace UnityEngine.EventSystems
 				}
 				if (eventData.position.x >= minX && eventData.position.x <= maxX && eventData.position.y >= minY && eventData.position.y <= maxY) hits.Add(g);
 			}
-			// Later in the hierarchy is drawn on top.
+			// Later in the hierarchy is drawn on top; screen-space canvases over world-space ones.
 			hits.Reverse();
-			foreach (GameObject g in hits) raycastResults.Add(new RaycastResult { gameObject = g });
+			foreach (GameObject g in hits.OrderBy(h => h.GetComponentInParent<Canvas>().renderMode == RenderMode.WorldSpace)) raycastResults.Add(new RaycastResult { gameObject = g });
 		}
 	}
 }

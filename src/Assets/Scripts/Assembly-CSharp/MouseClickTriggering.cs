@@ -124,12 +124,15 @@ public class MouseClickTriggering : MonoBehaviour
 		}
 	}
 
+	// a collider switched off inside the click collider sends no exit and may be back elsewhere: only one in
+	// reach of the target counts
 	private Collider NearestToTarget( List< Collider > aColliders )
 	{
 		Collider nearest = null;
 		foreach( Collider candidate in aColliders )
 		{
 			if( candidate != null && candidate.gameObject.activeInHierarchy &&
+			   Vector2.Distance( candidate.transform.position, webTarget ) <= GetComponent< CapsuleCollider >().radius &&
 			   ( nearest == null || Vector3.Distance( candidate.transform.position, webTarget ) < Vector3.Distance( nearest.transform.position, webTarget ) ) )
 			{
 				nearest = candidate;
