@@ -34,12 +34,18 @@ public class GameHost
 	{
 		string id = "friend-" + name;
 		Facebook.Unity.FB.AddFriend(id, name, "");
-		PlayFab.PlayFabClientAPI.LoginWithFacebook(new PlayFab.ClientModels.LoginWithFacebookRequest { AccessToken = Facebook.Unity.FB.TokenFor(id), CreateAccount = true }, r => { }, e => { });
+		HoldRecord(id, id, name, score);
+	}
+
+	// a record already held by the PlayFab account of a Facebook user and by a Google Play user
+	public static void HoldRecord(string facebookId, string googleId, string name, int score)
+	{
+		PlayFab.PlayFabClientAPI.LoginWithFacebook(new PlayFab.ClientModels.LoginWithFacebookRequest { AccessToken = Facebook.Unity.FB.TokenFor(facebookId), CreateAccount = true }, r => { }, e => { });
 		PlayFab.PlayFabClientAPI.UpdatePlayerStatistics(new PlayFab.ClientModels.UpdatePlayerStatisticsRequest
 		{
 			Statistics = new List<PlayFab.ClientModels.StatisticUpdate> { new PlayFab.ClientModels.StatisticUpdate { StatisticName = "score", Value = score } }
 		}, r => { }, e => { });
-		UnityEngine.SocialPlatforms.Local.AddScore("CgkIspider_distance", id, name, score);
+		UnityEngine.SocialPlatforms.Local.AddScore("CgkIspider_distance", googleId, name, score);
 	}
 
 	string lastLine;

@@ -42,6 +42,7 @@ namespace Facebook.Unity
 
 		public static void AddFriend(string id, string firstName, string lastName) => friends.Add(new Person { id = id, first_name = firstName, last_name = lastName });
 		public static string TokenFor(string userId) => "token-" + userId;
+		public static string LocalUserId => user.id;
 
 		// Which user a token was given to (the PlayFab stand-in asks, as PlayFab asks Facebook).
 		internal static string UserOfToken(string token)

@@ -121,13 +121,13 @@ namespace UnityEngine.Advertisements
 	public enum ShowResult { Failed, Skipped, Finished }
 	public class ShowOptions { public Action<ShowResult> resultCallback; }
 
-	// Unity Ads: a placement is ready while the network has an ad to fill it; the viewer watches it to the
-	// end unless viewerSkips is set.
+	// Unity Ads: a placement is ready while the network, reached, has an ad to fill it; the viewer watches it
+	// to the end unless viewerSkips is set.
 	public static class Advertisement
 	{
 		public static bool hasFill = true;
 		public static bool viewerSkips;
-		public static bool IsReady(string placementId) => hasFill;
+		public static bool IsReady(string placementId) => hasFill && Application.internetReachability != NetworkReachability.NotReachable;
 		public static void Show(string placementId, ShowOptions options)
 		{
 			ShowResult result = !IsReady(placementId) ? ShowResult.Failed : viewerSkips ? ShowResult.Skipped : ShowResult.Finished;
