@@ -192,6 +192,11 @@ public class GameHost
 				s.AppendLine("  " + signal.name + ": animating");
 			foreach (Slider slider in screen.GetComponentsInChildren<Slider>())
 				s.AppendLine("  " + slider.name + ": " + slider.value.ToString("F2", CultureInfo.InvariantCulture));
+			foreach (Transform bar in screen.GetComponentsInChildren<Transform>().Where(t => t.Find("Point1") != null))
+				s.AppendLine("  " + bar.name + " points lit: " + string.Join(", ", bar.GetComponentsInChildren<Image>().Where(i => i.name.StartsWith("Point"))
+					.GroupBy(i => string.Format("#{0:X2}{1:X2}{2:X2}", Mathf.RoundToInt(i.color.r * 255), Mathf.RoundToInt(i.color.g * 255), Mathf.RoundToInt(i.color.b * 255))).Select(c => c.Count() + " " + c.Key).DefaultIfEmpty("none")));
+			foreach (Image picture in screen.GetComponentsInChildren<Image>().Where(i => i.sprite != null && i.sprite.texture != null))
+				s.AppendLine("  " + PathOf(picture.transform).Substring(PathOf(screen).Length + 1) + ": picture from " + picture.sprite.texture.name);
 			string[] buttons = screen.GetComponentsInChildren<Button>().Where(b => b.interactable).Select(b => PathOf(b.transform).Substring(PathOf(screen).Length + 1) + string.Format(CultureInfo.InvariantCulture, " ({0:F0}, {1:F0})", b.transform.position.x, b.transform.position.y)).ToArray();
 			if (buttons.Length > 0) s.AppendLine("  buttons: " + string.Join(", ", buttons));
 		}

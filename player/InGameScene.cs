@@ -183,7 +183,7 @@ static class InGameScene
 		GameObject rateUs = Panel("RateUsPanel", main.transform);
 		RateUsUtil rater = rateUs.Add<RateUsUtil>(r => r.playID = "com.spiderswing.game");
 		Key("T29", rateUs.transform);
-		Btn("RateUs", rateUs.transform, rater.RateUs, "T29");
+		Btn("RateUs", rateUs.transform, rater.RateUs, "T29").onClick.AddListener(mainMenu.OnCloseRateUsPanel);
 		Btn("CloseRateUs", rateUs.transform, mainMenu.OnCloseRateUsPanel, "T30");
 		menuCameraObject.Add<MainCameraAnimationUtil>(u => { u.mainMenuController = mainMenu; u.mainMenuCameraAnimator = menuCamera; });
 

@@ -31,13 +31,16 @@ public class StartTests
 	[Fact]
 	public void MainMenuSignalsFollowTheSavedData()
 	{
-		using (new Game(Game.Played.Concat(new[] { "playerXP 2000", "avaliableAccessories5 1", "recordDistance 1500" }).ToArray()))
+		using (Game g = new Game(Game.Played.Concat(new[] { "playerXP 2000", "avaliableAccessories5 1", "recordDistance 1500" }).ToArray()))
 		{
 			Transform menu = Game.Scene.mainMenu.transform;
 			Assert.True(menu.Find("UpgradeNowSignal").GetComponent<Animator>().GetBool("Animate"));
 			Assert.True(menu.Find("NewAccessorySignal").GetComponent<Animator>().GetBool("Animate"));
 			Assert.True(GameObjectSelectorUtil.FindGameObjectInHierarchy(menu, "Attention").activeSelf);
 			Assert.True(menu.Find("RateUsPanel").gameObject.activeSelf);
+			g.Do("tap RateUs");
+			Assert.False(menu.Find("RateUsPanel").gameObject.activeSelf);
+			Assert.Equal(1, PlayerPrefs.GetInt("rateUs"));
 		}
 		using (new Game(Game.Played.Concat(new[] { "avaliableAccessories5 1", "newAccessories5 1", "recordDistance 1500", "rateUs 1", "spiderMenuChecked 1" }).ToArray()))
 		{
