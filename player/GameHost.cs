@@ -170,11 +170,9 @@ public class GameHost
 		return true;
 	}
 
-	static string Screen(Vector3 world)
-	{
-		Vector3 p = Camera.main.WorldToScreenPoint(world);
-		return string.Format(CultureInfo.InvariantCulture, "({0:F0}, {1:F0})", p.x, p.y);
-	}
+	static string Point(Vector3 p) => string.Format(CultureInfo.InvariantCulture, "({0:F0}, {1:F0})", p.x, p.y);
+
+	static string Screen(Vector3 world) => Point(Camera.main.WorldToScreenPoint(world));
 
 	public string Show()
 	{
@@ -186,8 +184,9 @@ public class GameHost
 		{
 			if (!screen.gameObject.activeInHierarchy) continue;
 			s.AppendLine("[" + screen.name + "]");
+			Func<Transform, string> inScreen = t => PathOf(t).Substring(PathOf(screen).Length + 1);
 			foreach (Text text in screen.GetComponentsInChildren<Text>())
-				if (text.text != "") s.AppendLine("  " + PathOf(text.transform).Substring(PathOf(screen).Length + 1) + ": " + text.text);
+				if (text.text != "") s.AppendLine("  " + inScreen(text.transform) + ": " + text.text);
 			foreach (Animator signal in screen.GetComponentsInChildren<Animator>().Where(a => a.GetBool("Animate") || a.GetBool("LevelUp")))
 				s.AppendLine("  " + signal.name + ": animating");
 			foreach (Slider slider in screen.GetComponentsInChildren<Slider>())
@@ -196,8 +195,8 @@ public class GameHost
 				s.AppendLine("  " + bar.name + " points lit: " + string.Join(", ", bar.GetComponentsInChildren<Image>().Where(i => i.name.StartsWith("Point"))
 					.GroupBy(i => string.Format("#{0:X2}{1:X2}{2:X2}", Mathf.RoundToInt(i.color.r * 255), Mathf.RoundToInt(i.color.g * 255), Mathf.RoundToInt(i.color.b * 255))).Select(c => c.Count() + " " + c.Key).DefaultIfEmpty("none")));
 			foreach (Image picture in screen.GetComponentsInChildren<Image>().Where(i => i.sprite != null && i.sprite.texture != null))
-				s.AppendLine("  " + PathOf(picture.transform).Substring(PathOf(screen).Length + 1) + ": picture from " + picture.sprite.texture.name);
-			string[] buttons = screen.GetComponentsInChildren<Button>().Where(b => b.interactable).Select(b => PathOf(b.transform).Substring(PathOf(screen).Length + 1) + string.Format(CultureInfo.InvariantCulture, " ({0:F0}, {1:F0})", b.transform.position.x, b.transform.position.y)).ToArray();
+				s.AppendLine("  " + inScreen(picture.transform) + ": picture from " + picture.sprite.texture.name);
+			string[] buttons = screen.GetComponentsInChildren<Button>().Where(b => b.interactable).Select(b => inScreen(b.transform) + " " + Point(b.transform.position)).ToArray();
 			if (buttons.Length > 0) s.AppendLine("  buttons: " + string.Join(", ", buttons));
 		}
 		MainGameManager manager = MainGameManager.GetMainGameManager();
