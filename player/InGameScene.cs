@@ -441,7 +441,7 @@ static class InGameScene
 		Transform s = screen.transform;
 		TouchControlUtil touch = Obj("TouchControl", s).Add<TouchControlUtil>(t =>
 		{
-			t.maxTouchesCount = 1; t.checkForSwipe = true; t.minSwipeDistX = 100f; t.minSwipeDistY = 100f; t.maxTimeForSwipe = 0.1f;
+			t.maxTouchesCount = 1; t.checkForSwipe = true; t.minSwipeDistX = 100f; t.minSwipeDistY = 100f; t.maxTimeForSwipe = 1f;
 		});
 		Transform active = Panel("ActiveItem", s).transform;
 		Label("PropName", active);

@@ -109,6 +109,8 @@ public class MenuTests
 			Assert.Equal(new[] { bright, dim }, new[] { controller.nextArrowImage.color, controller.previousArrowImage.color });
 			g.Do("drag 700 600 300 600", "wait 1");
 			Assert.Equal(new[] { bright, dim }, new[] { controller.nextArrowImage.color, controller.previousArrowImage.color });
+			g.Do("drag 700 260 300 260 0.03", "wait 1");
+			Assert.Equal(new[] { dim, bright }, new[] { controller.nextArrowImage.color, controller.previousArrowImage.color });
 
 			g.Do("tap MainMenu", "tap Play", "wait 0.5");
 			Assert.Equal(Game.Data.GetAutoTargetAttribute().GetLevelValue(3), Game.Data.autoTarget);

@@ -370,6 +370,9 @@ public class PlayFabService : MonoBehaviour {
 		this.userMasterDataTable.Clear();
 		//Count how many active calls there are to get user data
 		activeGetUserDataCallsLeft = aUserList.Count;
+		if (activeGetUserDataCallsLeft == 0 && playFabGetUserDataListCallback != null) {
+			playFabGetUserDataListCallback (userListData);
+		}
 
 		for (int i = 0; i < aUserList.Count; i++) {
 			//Get UserMasterData or create new one

@@ -6,7 +6,11 @@ public class RateUsUtil : MonoBehaviour {
 	
 	public void RateUs()
 	{
+#if UNITY_IOS
+		string ourportalProductURL = "itms-apps://itunes.apple.com/app/id" + appleID;
+#else
 		string ourportalProductURL = "market://details?id=" + playID;
+#endif
 		Application.OpenURL(ourportalProductURL);	
 	}
 }

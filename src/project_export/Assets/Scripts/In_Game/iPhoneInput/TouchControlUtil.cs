@@ -164,7 +164,7 @@ public class TouchControlUtil : MonoBehaviour {
     
     private void TouchEnded(int index, Vector2 aPosition)
     {
-                    if(checkForSwipe == true && startTimes[index] + maxTimeForSwipe <= Time.time)
+                    if(checkForSwipe == true && startTimes[index] + maxTimeForSwipe > Time.time)
                     {
                         if(!complexSwipe)
                         {
