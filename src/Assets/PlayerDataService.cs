@@ -203,8 +203,8 @@ public class PlayerDataService : MonoBehaviour {
 		
 		if(lastPlayed > 0){
 			//Calculating remaining time to show reward video from the time difference between the last played time and the present time.
-			double Time1 = new System.TimeSpan(lastPlayed).TotalSeconds;
-			double Time2 = new System.TimeSpan(DateTime.Now.Ticks).TotalSeconds;
+			double Time1 = new TimeSpan(lastPlayed).TotalSeconds;
+			double Time2 = new TimeSpan(DateTime.Now.Ticks).TotalSeconds;
 			rewardVideoTimer = nextRewardVideoInMinutes * 60 - (float)(Time2 - Time1);
 			newPlayer = false;
 		}else{

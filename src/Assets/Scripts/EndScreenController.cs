@@ -463,7 +463,7 @@ public class EndScreenController : MonoBehaviour  {
             mainGameManager.GetLanguageService().UpdateChildTextAndActiveStatus(nextLevelText, myLanguageData.length, buttonText);
 
 
-            xP_and_Level = (ValueLevelAttributeUtil)Instantiate(mainGameManager.GetPlayerDataService().GetXP_and_Level(), Vector3.zero, Quaternion.identity);
+            xP_and_Level = Instantiate(mainGameManager.GetPlayerDataService().GetXP_and_Level(), Vector3.zero, Quaternion.identity);
             xP_and_Level.SetAttributeVaule(mainGameManager.GetPlayerDataService().GetXP_and_Level().GetCurrentValue());
 
             if (XPBonus == 0) {

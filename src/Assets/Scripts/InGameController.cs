@@ -1005,7 +1005,7 @@ public class InGameController : MonoBehaviour {
         switch (aTutorialGameObject.name)
         {
             case "TutorialCollider1":
-                UnityEngine.Time.timeScale = 0.0f;
+                Time.timeScale = 0.0f;
                 if (mainGameManager.GetSpiderService().GetSpider().GetPosition().y > 5)
                 {
                     mainGameManager.GetSpiderService().GetSpider().SetPosition(new Vector3(mainGameManager.GetSpiderService().GetSpider().GetPosition().x, 5.0f,
@@ -1016,14 +1016,14 @@ public class InGameController : MonoBehaviour {
                 tutorialObjects.transform.Find("TutorialHand1").gameObject.SetActive(true);
                 break;
             case "TutorialCollider2":
-                UnityEngine.Time.timeScale = 0.0f;
+                Time.timeScale = 0.0f;
                 mainGameManager.GetGameService().SetTutorialActiveMode(true);
                 tutorialObjects.transform.Find("TutorialText2").position =
                     mainGameManager.GetSpiderService().GetSpider().GetPosition() + tutorialFlyOffset + tutorialText2Offset;
                 tutorialObjects.transform.Find("TutorialText2").gameObject.SetActive(true);
                 break;
             case "TutorialCollider3":
-                UnityEngine.Time.timeScale = 0.0f;
+                Time.timeScale = 0.0f;
                 mainGameManager.GetGameService().SetTutorialActiveMode(true);
                 mainGameManager.GetGameService().SetTutorialWaitForCircleHit(true);
                 DynamicObjectsManager.CreateInstance(tutorialFlyPrefab,
@@ -1040,10 +1040,10 @@ public class InGameController : MonoBehaviour {
                 {
                     tutorialCollider4Entered = true;
 
-					UnityEngine.Time.timeScale = 0.0f;
+					Time.timeScale = 0.0f;
                     mainGameManager.GetGameService().SetTutorialActiveMode(true);
                     mainGameManager.GetGameService().SetTutorialMode(false);
-                    UnityEngine.Transform tutorialText4 = tutorialObjects.transform.Find("TutorialText4");
+                    Transform tutorialText4 = tutorialObjects.transform.Find("TutorialText4");
                     tutorialText4.position = new Vector3(mainGameManager.GetSpiderService().GetSpider().GetPosition().x +
                         4.0f, mainGameManager.GetSpiderService().GetSpider().GetPosition().y + 2.0f, 0.0f);
                     tutorialText4.gameObject.SetActive(true);

@@ -163,7 +163,7 @@ public class LeaderBoardController : MonoBehaviour
 
                 for (int i = 0; i < leaderboardPlayerCount; i++)
                 {
-                    RectTransform newProfilePanel = (RectTransform)Instantiate(leaderboardPlayerRankPanelPrefab);
+                    RectTransform newProfilePanel = Instantiate(leaderboardPlayerRankPanelPrefab);
 
                     newProfilePanel.transform.SetParent(leaderboardScrollablePanel);
                     newProfilePanel.anchoredPosition3D = new Vector3(0, 0, 0);
@@ -399,7 +399,7 @@ public class LeaderBoardController : MonoBehaviour
 
             for (int i = 0; i < facebookPlayerCount; i++)
             {
-                RectTransform newProfilePanel = (RectTransform)Instantiate(facebookPlayerRankPanelPrefab);
+                RectTransform newProfilePanel = Instantiate(facebookPlayerRankPanelPrefab);
 
                 newProfilePanel.transform.localRotation = Quaternion.Euler(Vector3.zero);
                 newProfilePanel.transform.localScale = new Vector3(1, 1, 1);
@@ -808,7 +808,7 @@ public class LeaderBoardController : MonoBehaviour
 
     void CreateGooglePlayUserPanel(int rank, IScore aScoreInfo)
     {
-        RectTransform newProfilePanel = (RectTransform)Instantiate(leaderboardPlayerRankPanelPrefab);
+        RectTransform newProfilePanel = Instantiate(leaderboardPlayerRankPanelPrefab);
 
         newProfilePanel.transform.SetParent(leaderboardScrollablePanel);
         newProfilePanel.anchoredPosition3D = new Vector3(0, 0, 0);
@@ -834,7 +834,7 @@ public class LeaderBoardController : MonoBehaviour
 
     void CreateFacebookUserPanel(int rank, PlayFab.ClientModels.PlayerLeaderboardEntry aLeaderboardItem)
     {
-        RectTransform newProfilePanel = (RectTransform)Instantiate(facebookPlayerRankPanelPrefab);
+        RectTransform newProfilePanel = Instantiate(facebookPlayerRankPanelPrefab);
 
         newProfilePanel.transform.SetParent(facebookScrollablePanel);
         newProfilePanel.anchoredPosition3D = new Vector3(0, 0, 0);

@@ -56,7 +56,7 @@ public class AccessoriesService : MonoBehaviour
          // create new accessory model in node
          if(accessories[itemNumber].menuModel != null)
          {
-			GameObject menuInstance = (GameObject)Instantiate(accessories[itemNumber].menuModel);
+			GameObject menuInstance = Instantiate(accessories[itemNumber].menuModel);
 			Vector3 develop_location = menuInstance.transform.position;
 			Quaternion develop_rotation = menuInstance.transform.rotation;
 			Vector3 develop_scale = menuInstance.transform.localScale;
@@ -65,7 +65,7 @@ public class AccessoriesService : MonoBehaviour
 			menuInstance.transform.localRotation = develop_rotation;
 			menuInstance.transform.localScale = develop_scale;
 
-			GameObject gameInstance = (GameObject)Instantiate(accessories[itemNumber].inGameModel);
+			GameObject gameInstance = Instantiate(accessories[itemNumber].inGameModel);
 			Vector3 develop_location2 = gameInstance.transform.position;
 			Quaternion develop_rotation2 = gameInstance.transform.rotation;
 			Vector3 develop_scale2 = gameInstance.transform.localScale;
