@@ -203,9 +203,9 @@ public class PlayerDataService : MonoBehaviour {
 		
 		if(lastPlayed > 0){
 			//Calculating remaining time to show reward video from the time difference between the last played time and the present time.
-			double Time1 = new TimeSpan(lastPlayed).TotalSeconds;
-			double Time2 = new TimeSpan(DateTime.Now.Ticks).TotalSeconds;
-			rewardVideoTimer = nextRewardVideoInMinutes * 60 - (float)(Time2 - Time1);
+			double lastPlayedSeconds = new TimeSpan(lastPlayed).TotalSeconds;
+			double nowSeconds = new TimeSpan(DateTime.Now.Ticks).TotalSeconds;
+			rewardVideoTimer = nextRewardVideoInMinutes * 60 - (float)(nowSeconds - lastPlayedSeconds);
 			newPlayer = false;
 		}else{
 			rewardVideoTimer = Time.time + nextRewardVideoInMinutes * 60f;

@@ -337,40 +337,40 @@ public class EndScreenController : MonoBehaviour  {
                     }
                 }
 
-                int randomList;
+                int randomIndex;
                 int random = Random.Range(1, 11);
                 if (random <= 6) {
                     if (attributePlus1.Count > 0) {
-                        randomList = Random.Range(0, attributePlus1.Count);
-                        randomAccessory = attributePlus1[randomList];
+                        randomIndex = Random.Range(0, attributePlus1.Count);
+                        randomAccessory = attributePlus1[randomIndex];
                     } else if (attributePlus2.Count > 0) {
-                        randomList = Random.Range(0, attributePlus2.Count);
-                        randomAccessory = attributePlus2[randomList];
+                        randomIndex = Random.Range(0, attributePlus2.Count);
+                        randomAccessory = attributePlus2[randomIndex];
                     } else {
-                        randomList = Random.Range(0, attributePlus3.Count);
-                        randomAccessory = attributePlus3[randomList];
+                        randomIndex = Random.Range(0, attributePlus3.Count);
+                        randomAccessory = attributePlus3[randomIndex];
                     }
                 } else if (random <= 9 ) {
                     if (attributePlus2.Count > 0) {
-                        randomList = Random.Range(0, attributePlus2.Count);
-                        randomAccessory = attributePlus2[randomList];
+                        randomIndex = Random.Range(0, attributePlus2.Count);
+                        randomAccessory = attributePlus2[randomIndex];
                     } else if (attributePlus1.Count > 0) {
-                        randomList = Random.Range(0, attributePlus1.Count);
-                        randomAccessory = attributePlus1[randomList];
+                        randomIndex = Random.Range(0, attributePlus1.Count);
+                        randomAccessory = attributePlus1[randomIndex];
                     } else {
-                        randomList = Random.Range(0, attributePlus3.Count);
-                        randomAccessory = attributePlus3[randomList];
+                        randomIndex = Random.Range(0, attributePlus3.Count);
+                        randomAccessory = attributePlus3[randomIndex];
                     }
                 } else {
                     if (attributePlus3.Count > 0) {
-                        randomList = Random.Range(0, attributePlus3.Count);
-                        randomAccessory = attributePlus3[randomList];
+                        randomIndex = Random.Range(0, attributePlus3.Count);
+                        randomAccessory = attributePlus3[randomIndex];
                     } else if (attributePlus1.Count > 0) {
-                        randomList = Random.Range(0, attributePlus1.Count);
-                        randomAccessory = attributePlus1[randomList];
+                        randomIndex = Random.Range(0, attributePlus1.Count);
+                        randomAccessory = attributePlus1[randomIndex];
                     } else {
-                        randomList = Random.Range(0, attributePlus2.Count);
-                        randomAccessory = attributePlus2[randomList];
+                        randomIndex = Random.Range(0, attributePlus2.Count);
+                        randomAccessory = attributePlus2[randomIndex];
                     }
                 }
              }

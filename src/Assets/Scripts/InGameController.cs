@@ -226,13 +226,13 @@ public class InGameController : MonoBehaviour {
 			cameraPositionWithoutOffset.y - mainCameraOffset.y, mainCamera.position.z);
 
 		// trembling
-		float distanceToKing = Mathf.Abs(mainGameManager.GetSpiderService().GetSpider().GetPosition().x -
+		float distanceToMower = Mathf.Abs(mainGameManager.GetSpiderService().GetSpider().GetPosition().x -
 			mower.GetPosition().x);
-		if (!mainGameManager.GetGameService().GetTutorialMode() && distanceToKing < tremblingStartDistance)
+		if (!mainGameManager.GetGameService().GetTutorialMode() && distanceToMower < tremblingStartDistance)
 		{
 			float trembleDirection = Random.Range(0f, 359f) / 180.0f * Mathf.PI;
 			Vector2 trembleVec = new Vector2(Mathf.Sin(trembleDirection), Mathf.Cos(trembleDirection));
-			float trembleStrength = (tremblingStartDistance - distanceToKing) /
+			float trembleStrength = (tremblingStartDistance - distanceToMower) /
 				(tremblingStartDistance - tremblingStrongestDistance);
 			if (trembleStrength > 1.0f)
 				trembleStrength = 1.0f;
@@ -620,9 +620,9 @@ public class InGameController : MonoBehaviour {
 				.Length);
 		else
 		{
-			List<int> list1 = new List<int>();
-			List<int> list2 = new List<int>();
-			List<int> list3 = new List<int>();
+			List<int> attributePlus1 = new List<int>();
+			List<int> attributePlus2 = new List<int>();
+			List<int> attributePlus3 = new List<int>();
 			for (int i = 1; i < mainGameManager.GetPlayerDataService().GetAvailableAccessories().Length; i++)
 			{
 				if (mainGameManager.GetPlayerDataService().GetAvailableAccessories()[i] == 0)
@@ -635,72 +635,72 @@ public class InGameController : MonoBehaviour {
 					switch (bonusSum)
 					{
 						case 1:
-							list1.Add(i);
+							attributePlus1.Add(i);
 							break;
 						case 2:
-							list2.Add(i);
+							attributePlus2.Add(i);
 							break;
 						case 3:
-							list3.Add(i);
+							attributePlus3.Add(i);
 							break;
 					}
 				}
 			}
 
-			int removeIndex;
+			int randomIndex;
 			int random = Random.Range(1, 11);
 			if (random <= 6)
 			{
-				if (list1.Count > 0)
+				if (attributePlus1.Count > 0)
 				{
-					removeIndex = Random.Range(0, list1.Count);
-					accessoryIndex = list1[removeIndex];
+					randomIndex = Random.Range(0, attributePlus1.Count);
+					accessoryIndex = attributePlus1[randomIndex];
 				}
-				else if (list2.Count > 0)
+				else if (attributePlus2.Count > 0)
 				{
-					removeIndex = Random.Range(0, list2.Count);
-					accessoryIndex = list2[removeIndex];
+					randomIndex = Random.Range(0, attributePlus2.Count);
+					accessoryIndex = attributePlus2[randomIndex];
 				}
 				else
 				{
-					removeIndex = Random.Range(0, list3.Count);
-					accessoryIndex = list3[removeIndex];
+					randomIndex = Random.Range(0, attributePlus3.Count);
+					accessoryIndex = attributePlus3[randomIndex];
 				}
 			}
 			else if (random <= 9)
 			{
-				if (list2.Count > 0)
+				if (attributePlus2.Count > 0)
 				{
-					removeIndex = Random.Range(0, list2.Count);
-					accessoryIndex = list2[removeIndex];
+					randomIndex = Random.Range(0, attributePlus2.Count);
+					accessoryIndex = attributePlus2[randomIndex];
 				}
-				else if (list1.Count > 0)
+				else if (attributePlus1.Count > 0)
 				{
-					removeIndex = Random.Range(0, list1.Count);
-					accessoryIndex = list1[removeIndex];
+					randomIndex = Random.Range(0, attributePlus1.Count);
+					accessoryIndex = attributePlus1[randomIndex];
 				}
 				else
 				{
-					removeIndex = Random.Range(0, list3.Count);
-					accessoryIndex = list3[removeIndex];
+					randomIndex = Random.Range(0, attributePlus3.Count);
+					accessoryIndex = attributePlus3[randomIndex];
 				}
 			}
 			else
 			{
-				if (list3.Count > 0)
+				if (attributePlus3.Count > 0)
 				{
-					removeIndex = Random.Range(0, list3.Count);
-					accessoryIndex = list3[removeIndex];
+					randomIndex = Random.Range(0, attributePlus3.Count);
+					accessoryIndex = attributePlus3[randomIndex];
 				}
-				else if (list1.Count > 0)
+				else if (attributePlus1.Count > 0)
 				{
-					removeIndex = Random.Range(0, list1.Count);
-					accessoryIndex = list1[removeIndex];
+					randomIndex = Random.Range(0, attributePlus1.Count);
+					accessoryIndex = attributePlus1[randomIndex];
 				}
 				else
 				{
-					removeIndex = Random.Range(0, list2.Count);
-					accessoryIndex = list2[removeIndex];
+					randomIndex = Random.Range(0, attributePlus2.Count);
+					accessoryIndex = attributePlus2[randomIndex];
 				}
 			}
 		}

@@ -50,35 +50,35 @@ public class SpiderAccessoriesController : MonoBehaviour {
         SetActiveAccessorieItem(mainGameManager.GetPlayerDataService().selectedAccessory);
 
         // construccion de itemList
-        List<int> allActions = new List<int>();
-        List<int> newActions = new List<int>();
+        List<int> allItems = new List<int>();
+        List<int> newItems = new List<int>();
 
         float panelPosI = 0f;
 
-        int count1 = 0, count2 = 0, count3 = 0;
+        int itemCount = 0, columnIndex = 0, blockItemIndex = 0;
         blockCount = 0;
         // get all available accessories
         for (int i = 0; i < mainGameManager.GetPlayerDataService().GetAvailableAccessories().Length; i++)
         {
             if (mainGameManager.GetPlayerDataService().GetAvailableAccessories()[i] == 1)
             {
-                allActions.Add(i);
+                allItems.Add(i);
             }
         }
-        for (int i = allActions.Count - 1; i > -1; i-- )
+        for (int i = allItems.Count - 1; i > -1; i-- )
         {
-            if (mainGameManager.GetPlayerDataService().GetNewAccessories()[allActions[i]] == 0)
+            if (mainGameManager.GetPlayerDataService().GetNewAccessories()[allItems[i]] == 0)
             {
-                newActions.Add(allActions[i]);
-                allActions.RemoveAt(i);
+                newItems.Add(allItems[i]);
+                allItems.RemoveAt(i);
             }
         }
-        for (int i = 0; i < allActions.Count; i++)
+        for (int i = 0; i < allItems.Count; i++)
         {
-            newActions.Add(allActions[i]);
+            newItems.Add(allItems[i]);
         }
 
-        if(newActions.Count == 1)
+        if(newItems.Count == 1)
         {
             noItemMessage.SetActive(true);
         }
@@ -88,11 +88,11 @@ public class SpiderAccessoriesController : MonoBehaviour {
         }
 
         // generamos la lista
-        for (int i = 0; i < newActions.Count; i++)
+        for (int i = 0; i < newItems.Count; i++)
         {
-            count1++;
+            itemCount++;
             RectTransform accessorieItemPanel = Instantiate(accessoryItemPrefab);
-            accessorieItemPanel.name = newActions[i].ToString();
+            accessorieItemPanel.name = newItems[i].ToString();
 
             accessorieItemPanel.SetParent(itemList);
 
@@ -101,49 +101,49 @@ public class SpiderAccessoriesController : MonoBehaviour {
             accessorieItemPanel.anchoredPosition3D = new Vector3(0f, 0f, 0f);
 
             accessorieItemPanel.anchoredPosition = new Vector2(
-                (accessoryItemPrefab.sizeDelta.x * accessoryItemPrefab.transform.localScale.x + accessoriesPadding.x) * 4f * blockCount + (blockCount * blockPadding) + ((0.5f * accessoryItemPrefab.sizeDelta.x * accessoryItemPrefab.transform.localScale.x + accessoriesPadding.x) + count2 * (accessoryItemPrefab.sizeDelta.x * accessoryItemPrefab.transform.localScale.x + accessoriesPadding.x)),
+                (accessoryItemPrefab.sizeDelta.x * accessoryItemPrefab.transform.localScale.x + accessoriesPadding.x) * 4f * blockCount + (blockCount * blockPadding) + ((0.5f * accessoryItemPrefab.sizeDelta.x * accessoryItemPrefab.transform.localScale.x + accessoriesPadding.x) + columnIndex * (accessoryItemPrefab.sizeDelta.x * accessoryItemPrefab.transform.localScale.x + accessoriesPadding.x)),
                 -0.5f * accessoryItemPrefab.sizeDelta.y * accessoryItemPrefab.transform.localScale.y - (panelPosI + accessoriesPadding.y)
                 );
-            if (count2 > 0 && count2 % 3 == 0)
+            if (columnIndex > 0 && columnIndex % 3 == 0)
             {
                 panelPosI += accessoryItemPrefab.sizeDelta.y + accessoriesPadding.y;
-                count2 = 0;
+                columnIndex = 0;
             }
             else
             {
-                count2++;
+                columnIndex++;
             }
 
-            if (count3 > 0 && count3 % ((3 * 4) - 1) == 0)
+            if (blockItemIndex > 0 && blockItemIndex % ((3 * 4) - 1) == 0)
             {
                 panelPosI = 0f;
-                count3 = 0;
+                blockItemIndex = 0;
                 blockCount++;
             }
             else
             {
-                count3++;
+                blockItemIndex++;
             }
 
-            accessorieItemPanel.name = newActions[i].ToString();
-            accessorieItemPanel.transform.Find("ImageContainer").Find("PropImage").GetComponent<Image>().sprite = mainGameManager.GetAccessoriesService().accessories[newActions[i]].picture;
+            accessorieItemPanel.name = newItems[i].ToString();
+            accessorieItemPanel.transform.Find("ImageContainer").Find("PropImage").GetComponent<Image>().sprite = mainGameManager.GetAccessoriesService().accessories[newItems[i]].picture;
 
             Button btn = accessorieItemPanel.GetComponent<Button>();
             btn.onClick.AddListener(delegate { OnItemSelectClick(accessorieItemPanel.gameObject); });
 
-            if (mainGameManager.GetPlayerDataService().GetNewAccessories()[newActions[i]] == 0)
+            if (mainGameManager.GetPlayerDataService().GetNewAccessories()[newItems[i]] == 0)
             {
                 accessorieItemPanel.transform.Find("New").gameObject.SetActive(true);
             }
 
-            if (newActions[i] == mainGameManager.GetPlayerDataService().selectedAccessory)
+            if (newItems[i] == mainGameManager.GetPlayerDataService().selectedAccessory)
             {
 
                 accessorieItemPanel.transform.Find("Active").gameObject.SetActive(true);
             }
             
         }
-        if (count1 % 12 == 0)
+        if (itemCount % 12 == 0)
         {
             blockCount--;
         }
@@ -323,41 +323,41 @@ public class SpiderAccessoriesController : MonoBehaviour {
 
     void SetSwipeArrows()
     {
-        Color testColor;
+        Color arrowColor;
 
         if (blockCount == 0)
         {
-            ColorUtility.TryParseHtmlString("#FFFFFF1D", out testColor);
-            nextArrowImage.color = testColor;
+            ColorUtility.TryParseHtmlString("#FFFFFF1D", out arrowColor);
+            nextArrowImage.color = arrowColor;
 
-            ColorUtility.TryParseHtmlString("#FFFFFF1D", out testColor);
-            previousArrowImage.color = testColor;
+            ColorUtility.TryParseHtmlString("#FFFFFF1D", out arrowColor);
+            previousArrowImage.color = arrowColor;
         }
         else
         {
             if(activeBlock == blockCount)
             {
-                ColorUtility.TryParseHtmlString("#FFEE5FFF", out testColor);
-                nextArrowImage.color = testColor;
+                ColorUtility.TryParseHtmlString("#FFEE5FFF", out arrowColor);
+                nextArrowImage.color = arrowColor;
 
-                ColorUtility.TryParseHtmlString("#FFFFFF1D", out testColor);
-                previousArrowImage.color = testColor;
+                ColorUtility.TryParseHtmlString("#FFFFFF1D", out arrowColor);
+                previousArrowImage.color = arrowColor;
             }
             else if(activeBlock == 0)
             {
-                ColorUtility.TryParseHtmlString("#FFFFFF1D", out testColor);
-                nextArrowImage.color = testColor;
+                ColorUtility.TryParseHtmlString("#FFFFFF1D", out arrowColor);
+                nextArrowImage.color = arrowColor;
 
-                ColorUtility.TryParseHtmlString("#FFEE5FFF", out testColor);
-                previousArrowImage.color = testColor;
+                ColorUtility.TryParseHtmlString("#FFEE5FFF", out arrowColor);
+                previousArrowImage.color = arrowColor;
             }
             else
             {
-                ColorUtility.TryParseHtmlString("#FFEE5FFF", out testColor);
-                nextArrowImage.color = testColor;
+                ColorUtility.TryParseHtmlString("#FFEE5FFF", out arrowColor);
+                nextArrowImage.color = arrowColor;
 
-                ColorUtility.TryParseHtmlString("#FFEE5FFF", out testColor);
-                previousArrowImage.color = testColor;
+                ColorUtility.TryParseHtmlString("#FFEE5FFF", out arrowColor);
+                previousArrowImage.color = arrowColor;
             }
         }
     }

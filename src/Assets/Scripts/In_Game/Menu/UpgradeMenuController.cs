@@ -86,9 +86,9 @@ public class UpgradeMenuController : MonoBehaviour {
 				aTextString = languageDataObject.text + " " + (mainGameManager.GetPlayerDataService().GetXP_and_Level().GetCurrentLevel()+1).ToString();
 				mainGameManager.GetLanguageService().UpdateChildTextAndActiveStatus(nextLevelText, languageDataObject.length, aTextString);
 				
-				float Deminator = (mainGameManager.GetPlayerDataService().GetXP_and_Level().GetLevelValue(mainGameManager.GetPlayerDataService().GetXP_and_Level().GetCurrentLevel()+1) - mainGameManager.GetPlayerDataService().GetXP_and_Level().GetLevelValue(mainGameManager.GetPlayerDataService().GetXP_and_Level().GetCurrentLevel())) / 100.0f;
+				float sliderHandleUnit = (mainGameManager.GetPlayerDataService().GetXP_and_Level().GetLevelValue(mainGameManager.GetPlayerDataService().GetXP_and_Level().GetCurrentLevel()+1) - mainGameManager.GetPlayerDataService().GetXP_and_Level().GetLevelValue(mainGameManager.GetPlayerDataService().GetXP_and_Level().GetCurrentLevel())) / 100.0f;
 				
-				XPSlider.value = ((mainGameManager.GetPlayerDataService().GetXP_and_Level().GetCurrentValue() - mainGameManager.GetPlayerDataService().GetXP_and_Level().GetLevelValue(mainGameManager.GetPlayerDataService().GetXP_and_Level().GetCurrentLevel())) / Deminator) / 100.0f;
+				XPSlider.value = ((mainGameManager.GetPlayerDataService().GetXP_and_Level().GetCurrentValue() - mainGameManager.GetPlayerDataService().GetXP_and_Level().GetLevelValue(mainGameManager.GetPlayerDataService().GetXP_and_Level().GetCurrentLevel())) / sliderHandleUnit) / 100.0f;
 			}
 			else
 			{

@@ -7,10 +7,10 @@ public class RateUsUtil : MonoBehaviour {
 	public void RateUs()
 	{
 #if UNITY_IOS
-		string ourportalProductURL = "itms-apps://itunes.apple.com/app/id" + appleID;
+		string storeURL = "itms-apps://itunes.apple.com/app/id" + appleID;
 #else
-		string ourportalProductURL = "market://details?id=" + playID;
+		string storeURL = "market://details?id=" + playID;
 #endif
-		Application.OpenURL(ourportalProductURL);	
+		Application.OpenURL(storeURL);	
 	}
 }
