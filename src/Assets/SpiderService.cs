@@ -46,7 +46,7 @@ public class SpiderService : MonoBehaviour {
 	}
 	
 	public int GetExtraFlies(){
-		if(selectedSpider == 1){
+		if(selectedSpider == (int)Spiders.Friendly1){
 			return friendlySpiderExtraFlies;
 		}
 		return 0;
@@ -54,7 +54,7 @@ public class SpiderService : MonoBehaviour {
 	
 	public bool DoExtraCatch(){
 		
-		if(selectedSpider == 2){
+		if(selectedSpider == (int)Spiders.Catchy){
 			int rnd = Random.Range(0, 100);
 			if(rnd < catchySpiderExtraCatchInPerc){
 				return true;
@@ -67,7 +67,7 @@ public class SpiderService : MonoBehaviour {
 	}
 	
 	public float GetExtraRestoration(){
-		if(selectedSpider == 3){
+		if(selectedSpider == (int)Spiders.Challenge){
 			if(SceneManager_InGame.GetSceneManager().inGameController.MowerCloseToSpider()){
 				return challengeSpiderExtraRestoration;
 			}else{
@@ -79,7 +79,7 @@ public class SpiderService : MonoBehaviour {
 	}
 	
 	public bool DoRevive(){
-		if(selectedSpider == 4){
+		if(selectedSpider == (int)Spiders.King){
 			return true;
 		}
 		return false;

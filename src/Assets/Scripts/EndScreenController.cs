@@ -724,7 +724,7 @@ public class EndScreenController : MonoBehaviour  {
         mainGameManager.GetAudioService().PlaySound(mainGameManager.gameObject, "ClickAudio1");
         inGameController.EndGame();
         GetComponent<Animator>().SetInteger("UIAnimation", 1);
-        mainMenuCameraAnimator.SetInteger("MenuAnimation", 0);
+        mainMenuCameraAnimator.SetInteger("MenuAnimation", (int)MENU_ANIMATION.ENTER_MAIN_MENU);
         sceneManager.CallMainMenu(false);
     }
 

@@ -48,7 +48,7 @@ public class InGameMenuController : MonoBehaviour
 		mainGameManager.GetAudioService ().PlaySound (mainGameManager.gameObject, "ClickAudio1");
 		inGameController.EndGame ();
 		sceneManager.CallMainMenu (false);
-		mainMenuCameraAnimator.SetInteger ("MenuAnimation", 0);
+		mainMenuCameraAnimator.SetInteger ("MenuAnimation", (int)MENU_ANIMATION.ENTER_MAIN_MENU);
 	}
 
 	public void OnSoundMute()

@@ -84,7 +84,7 @@ public class SettingsController : MonoBehaviour {
     {
         mainGameManager.GetAudioService().PlaySound(mainGameManager.gameObject, "ClickAudio1");
         GetComponent<Animator>().SetInteger("UIAnimation", 1);
-        mainMenuCameraAnimator.SetInteger("MenuAnimation", 0);
+        mainMenuCameraAnimator.SetInteger("MenuAnimation", (int)MENU_ANIMATION.ENTER_MAIN_MENU);
         SceneManager_InGame.GetSceneManager().CallMainMenu(false);
     }
 

@@ -240,8 +240,8 @@ public class SpiderAccessoriesController : MonoBehaviour {
     public void OnMainMenuClick()
     {
         mainGameManager.GetAudioService().PlaySound(mainGameManager.gameObject, "ClickAudio1");
-        GetComponent<Animator>().SetInteger("UIAnimation", 6);
-        mainMenuCameraAnimator.SetInteger("MenuAnimation", 0);
+        GetComponent<Animator>().SetInteger("UIAnimation", (int)UI_ANIMATIONS.ONCLICK_MAIN_MENU);
+        mainMenuCameraAnimator.SetInteger("MenuAnimation", (int)MENU_ANIMATION.ENTER_MAIN_MENU);
         sceneManager.CallMainMenuFromAccessories();
     }
 

@@ -135,7 +135,7 @@ public class UpgradeMenuController : MonoBehaviour {
 		
 		GetComponent<Animator> ().SetInteger ("UIAnimation", 1);
 		
-		mainMenuCameraAnimator.SetInteger ("MenuAnimation", 0);
+		mainMenuCameraAnimator.SetInteger ("MenuAnimation", (int)MENU_ANIMATION.ENTER_MAIN_MENU);
 		sceneManager.CallMainMenu (false);
 	}
 	
