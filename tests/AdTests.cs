@@ -102,6 +102,23 @@ public class AdTests
 			g.EndRound();
 			Assert.True(Game.EndScreen.banner_extraXPTimeLeft.activeSelf && !Game.EndScreen.banner_extraXP.activeSelf);
 		}
+		// after a boosted round on the same end screen, the reward's bar still counts the reward once
+		using (Game g = new Game(x => Chartboost.hasFill = Advertisement.hasFill = false, Game.Played))
+		{
+			UnityEngine.Purchasing.FakeStore.Purchase("xp_booster");
+			g.Do("tap Play");
+			g.EndRound();
+			Assert.True(Game.Scene.endScreenNoAd.activeSelf);
+			Chartboost.hasFill = Advertisement.hasFill = true;
+			Game.Data.nextRewardVideoInMinutes = 0f;
+			Game.Data.ResetRewardVideoTimer();
+			g.Do("wait 4", "tap Restart");
+			g.EndRound();
+			g.Do("wait 3", "tap RewardedVideo", "wait 3");
+			ValueLevelAttributeUtil xp = Game.Data.GetXP_and_Level();
+			int level = xp.GetCurrentLevel();
+			Assert.Equal((xp.GetCurrentValue() - xp.GetLevelValue(level)) / (xp.GetLevelValue(level + 1) - xp.GetLevelValue(level)), Game.EndScreen.XPSlider.value, 2);
+		}
 	}
 
 	[Fact]
@@ -115,12 +132,19 @@ public class AdTests
 			Game.Data.ResetRewardVideoTimer();
 			g.EndRound();
 			Assert.True(Game.Scene.endScreenPromo.activeSelf);
+			Game.Data.GetXP_and_Level().SetAttributeVaule(Game.Data.GetXP_and_Level().maximumValue);
 			float xp = Game.Data.GetXP_and_Level().GetCurrentValue();
-			g.Do("wait 3", "tap RewardedVideo", "wait 1");
+			g.Do("wait 3");
+			Application.internetReachability = NetworkReachability.NotReachable;
+			g.Do("tap RewardedVideo");
+			Assert.DoesNotContain("newShowRewardedVideoAll", UnityEngine.Analytics.Analytics.events);
+			Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+			g.Do("tap RewardedVideo", "wait 1");
 			Assert.True(g.Printed("ad: Unity Ads rewardedVideo: Skipped"));
 			Assert.True(Game.Scene.endScreenNoAd.activeSelf);
 			Assert.False(Game.EndScreen.rewardMessagePanel.activeSelf || Game.EndScreen.rewardMessagePanelNoXPBonus.activeSelf);
 			Assert.Equal(xp, Game.Data.GetXP_and_Level().GetCurrentValue());
+			Assert.Equal(1f, Game.EndScreen.XPSlider.value);
 		}
 	}
 }

@@ -50,7 +50,8 @@ public class LanguageTests
 			"\"T10\"\t\"NO\"\t\"PLAY\"\t1\t0\t0\t0\n" +
 			"\"T2\"\t\"YES\"\t\"LEVEL\"\t2\t1,5\t2\t-3\n" +
 			"\"T3\"\t\"NO\"\t\"T10\"\t1\t0\t0\t0\n" +
-			"\"TD1\"\t\"NO\"\t\"YOU RAN\"\t3\t0\t0\t0\n");
+			"\"TD1\"\t\"NO\"\t\"YOU RAN\"\t3\t0\t0\t0\n" +
+			"\"TD2\"\t\"NO\"\t\"T10\"\t1\t0\t0\t0\n");
 		GameObject node = new GameObject("English");
 		node.SetActive(false);
 		UITextLoaderMasterData table = node.AddComponent<UITextLoaderMasterData>();
@@ -63,8 +64,7 @@ public class LanguageTests
 		Assert.Equal(new[] { true, false, false }, table.textObjectArray.Select(t => t.storeAsDynamic));
 		Assert.Equal(new Vector3(1.5f, 2f, -3f), table.textObjectArray[0].position);
 		Assert.Equal(2, table.textObjectArray[0].length);
-		DynamicTextObject dynamic = Assert.Single(table.dynamicTextObjectArray);
-		Assert.Equal(("TD1", "YOU RAN", 3), (dynamic.translationIndex, dynamic.text, dynamic.length));
+		Assert.Equal(new[] { ("TD1", "YOU RAN", 3), ("TD2", "PLAY", 1) }, table.dynamicTextObjectArray.Select(d => (d.translationIndex, d.text, d.length)));
 		File.Delete(file);
 		PlayerLoop.Reset();
 	}

@@ -203,6 +203,15 @@ public class RoundTests
 				g.Do("wait 1");
 			}
 		}
+		using (Game g = new Game(x => Random.InitState(2), Saved()))
+		{
+			GrassListMasterData lawn = Object.FindObjectOfType<GrassListMasterData>();
+			Assert.All(Enumerable.Range(0, lawn.GetListsCount()), i =>
+			{
+				Vector3 tip = lawn.GetGrassPosition(i) + lawn.GetGrassRotation(i) * new Vector3(0, 10f, 0);
+				Assert.True(Vector2.Distance(new Vector2(tip.x, tip.y), lawn.GetGrassTipPosition(i)) < 0.01f);
+			});
+		}
 	}
 }
 

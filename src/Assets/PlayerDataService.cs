@@ -621,7 +621,7 @@ public class PlayerDataService : MonoBehaviour {
 	
 	//method checks whether the time to show reward video has been reach.
 	public bool IsRewardVideoToDisplay(){
-		if(rewardVideoTimer < Time.time) {return true;}
+		if(rewardVideoTimer < Time.realtimeSinceStartup) {return true;}
 		return false;
 	}
 	

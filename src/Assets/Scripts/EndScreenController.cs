@@ -136,6 +136,7 @@ public class EndScreenController : MonoBehaviour  {
         WriteAndShowLeaderboardPosition();
 
         if (uiAnimationFinished && Input.GetKey(KeyCode.Escape)) {
+            uiAnimationFinished = false;
             OnMainMenuClick();
         }
 	}
@@ -235,6 +236,9 @@ public class EndScreenController : MonoBehaviour  {
         }
 
         XPSlider.value = ((mainGameManager.GetPlayerDataService().GetXP_and_Level().GetCurrentValue() - mainGameManager.GetPlayerDataService().GetXP_and_Level().GetLevelValue(mainGameManager.GetPlayerDataService().GetXP_and_Level().GetCurrentLevel())) / sliderHandleUnit) / 100.0f;
+        if (mainGameManager.GetPlayerDataService().MaximumLevelReached()) {
+            XPSlider.value = 1.0f;
+        }
 
         if (banner != 0) {
             mainGameManager.GetPlayerDataService().GetXpRewardLevelPerXPAmount().SetAttributeVaule(mainGameManager.GetPlayerDataService().GetXP_and_Level().GetCurrentValue());
@@ -427,6 +431,7 @@ public class EndScreenController : MonoBehaviour  {
 
         XPCollectSpeed = collectionSpeedForDistance;
 
+        XP_multiplier = 1;
         if ((XPBonus == 0) && (mainGameManager.GetPlayerDataService().IsXP_Booster())) {
             XP_multiplier = 2;
         }
@@ -442,7 +447,7 @@ public class EndScreenController : MonoBehaviour  {
         } else {
             collectXPReward = true;
             XPcollectLoops = 20;
-            XPCollectAtOnce = XPBonus / 20;
+            XPCollectAtOnce = XPBonus / 20f;
         }
 
 

@@ -564,7 +564,7 @@ public class PlayFabService : MonoBehaviour {
 		friend.FriendPlayFabId = aPlayFabId;
 		friends.Add (friend);
 
-		PlayFabClientAPI.AddFriend (request, AddFriendCallback, AddFriendErrorCallback);
+		PlayFabClientAPI.AddFriend (request, AddFriendCallback, error => AddFriendErrorCallback (error, friend));
 	}
 
 	private void AddFriendCallback(AddFriendResult result){
@@ -578,14 +578,14 @@ public class PlayFabService : MonoBehaviour {
 		}
 	}
 
-	private void AddFriendErrorCallback(PlayFabError error) {
+	private void AddFriendErrorCallback(PlayFabError error, FriendInfo friend) {
 		if (debug) {
 			Debug.Log ("PlayFab friends load failed");
 			Debug.Log (error.Error);
 			Debug.Log (error.ErrorMessage);
 		}
 
-		friends.RemoveAt (friends.Count - 1);
+		friends.Remove (friend);
 
 		if (playFabAddFriendErrorCallback != null) {
 			playFabAddFriendErrorCallback (error);

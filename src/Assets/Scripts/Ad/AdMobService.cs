@@ -32,6 +32,7 @@ public class AdMobService : MonoBehaviour
 		if(interstitial != null)
 		{
 			interstitial.OnAdClosed -= HandleOnAdClosed;
+			interstitial.Destroy();
 		}
 		interstitial = new InterstitialAd(interstitialAdUnitId);
 		interstitial.OnAdClosed += HandleOnAdClosed;

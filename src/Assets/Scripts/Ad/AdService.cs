@@ -245,6 +245,8 @@ public class AdService : MonoBehaviour
     // show available video interstitial ad
 	public void ShowVideoInterstitialAd()
     {
+        if(!IsVideoInterstitialAdLoaded())
+            return;
         if(chartboostService.IsRewardedVideoAdLoaded())
         {
         	chartboostService.ShowRewardedVideoAd();

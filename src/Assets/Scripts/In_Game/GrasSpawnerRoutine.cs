@@ -120,7 +120,7 @@ public class GrasSpawnerRoutine : MonoBehaviour
             Vector2 selectedVector = new Vector2(xSpawnCoordinate, ySpawnCoordinate);
 
             // rotate reference grass; child.position gets the position
-            referenceGrass.Rotate (randomRotation);
+            referenceGrass.localRotation = Quaternion.Euler(randomRotation);
             referenceGrass.position = new Vector3(selectedVector.x, selectedVector.y, referenceGrass.position.z);
             Transform child = referenceGrass.Find("b_grass1");
             child = child.Find("Web Connection Point");

@@ -187,6 +187,7 @@ public class SpiderAccessoriesController : MonoBehaviour {
 
         touchControlUtil.touchControlUtilSwipeLeftAction -= HandletouchControlUtilSwipeLeftAction;
         touchControlUtil.touchControlUtilSwipeRightAction -= HandletouchControlUtilSwipeRightAction;
+        touchControlUtil.touchControlUtilTapAction -= HandletouchControlUtilTapAction;
 
         for (int i = 0; i < itemList.childCount; i++ )
         {

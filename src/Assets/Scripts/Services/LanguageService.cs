@@ -24,8 +24,8 @@ public class LanguageService : MonoBehaviour
 
 	public bool SetLanguage( string aLanguage, Transform aRoot )
 	{
-		Transform tableNode = transform.Find( aLanguage );
-		if( string.IsNullOrEmpty( aLanguage ) || tableNode == null )
+		Transform tableNode = string.IsNullOrEmpty( aLanguage ) ? null : transform.Find( aLanguage );
+		if( tableNode == null )
 		{
 			return false;
 		}

@@ -47,7 +47,7 @@ public class FacebookProfilePicture
 	
 	public static void RemoveInstanceFromTable( string aUserId )
 	{
-		for( int i = 0; i < instanceTable.Count; i++ )
+		for( int i = instanceTable.Count - 1; i >= 0; i-- )
 		{
 			if( instanceTable[ i ].id == aUserId )
 			{

@@ -136,11 +136,11 @@ public class UITextLoaderMasterData : MonoBehaviour
 				{
 					if( int.TryParse( dynamicTempTextObjectArray[ i ].text[ 1 ].ToString(), out tempInt ) )
 					{
-						for( int j = 0; j < dynamicTempTextObjectArray.Count; j++ )
+						for( int j = 0; j < tempTextObjectArray.Count; j++ )
 						{
-							if( dynamicTempTextObjectArray[ j ].translationIndex == dynamicTempTextObjectArray[ i ].text )
+							if( tempTextObjectArray[ j ].translationIndex == dynamicTempTextObjectArray[ i ].text )
 							{
-								dynamicTempTextObjectArray[ i ].text = dynamicTempTextObjectArray[ j ].text;
+								dynamicTempTextObjectArray[ i ].text = tempTextObjectArray[ j ].text;
 							}
 						}
 					}
